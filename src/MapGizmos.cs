@@ -1,0 +1,9 @@
+/*
+ * Empty MonoBehaviour with no fields or methods.
+ */
+using UnityEngine;
+
+public class MapGizmos : MonoBehaviour
+{
+	
+}
