@@ -77,7 +77,7 @@ public class AAchievment : Asset
             // Only increases are stored. For example, with a current value of 3, setting 5 stores
             // previous 3 and current 5, while setting 2 or 3 changes nothing. A lower value,
             // including 0, is ignored.
-            if (value > previousValue)
+            if (value > currentValue)
             {
                 previousValue = node["currentValue"].int32;
                 node["currentValue"].int32 = value;

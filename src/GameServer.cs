@@ -7,7 +7,7 @@ static public class GameServer
 {
 	static private string[] _identities = new string[4];
 
-	const string serverPath = "http://api.game-service.example";
+	static readonly string serverPath = GameSettings.Get("serverPath", "http://api.game-service.example");
 
 	//------------------------------------------------------------------------------
 	static GameServer()

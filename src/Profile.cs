@@ -274,6 +274,11 @@ public sealed class Profile : MonoBehaviour {
 	/// </summary>
 	public IEnumerable<Ship> ships { get { return _shipsRoot.GetComponentsInChildren<Ship>(); } }
 
+	/// <summary>
+	/// The fleet's ships that came out of a battle damaged, which Storyline repairs after a win.
+	/// </summary>
+	public IEnumerable<Ship> teamInDanger { get { return ships.Where(s => s.GetComponent<Life>().damage > 0); } }
+
 	// Steps/Time
 	public int steps { get { return _steps; } set { _steps = Mathf.Max(0, value); } }
 

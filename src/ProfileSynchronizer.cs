@@ -76,9 +76,9 @@ public class ProfileSynchronizer : MonoBehaviour {
 
     public static void LoadOnlineProfile(Action afterLoading, MonoBehaviour coroutineStarter = null) {
         Action<IEnumerable<LocalServerProfile>> Callback = sps => {
-            // Keeps profiles whose first identity equals the player's Facebook id; only the first
-            // match is stored.
-            sps = from lsp in sps where lsp.identities[0] == GameServer.facebookId select lsp;
+            // Keeps profiles whose Facebook identity (slot 1) equals the player's Facebook id; only
+            // the first match is stored.
+            sps = from lsp in sps where lsp.identities[1] == GameServer.facebookId select lsp;
             var lsps = new List<LocalServerProfile>();
             foreach (var value in sps) {
                 if (value != null) {

@@ -406,7 +406,7 @@ public partial class Storyline : MonoBehaviour
                 {
                     // The window coroutine is created first, and the progression and analytics
                     // calls run before it is awaited.
-                    IEnumerator coCompleteQuest = UIGame.instance.ShowCompleteQuest(questInfo, ShowOptions.HideImmediate | ShowOptions.Force);
+                    Coroutine coCompleteQuest = UIGame.instance.ShowCompleteQuest(questInfo, ShowOptions.HideImmediate | ShowOptions.Force);
                     LevelProgression.QuestCompleteProfileData(questInfo, Profile.instance.experiense, Profile.instance.level);
                     AnalyticsHelper.NotifyQuestComplete(questInfo.caption, Profile.instance.specRes, Profile.instance.money);
                     yield return coCompleteQuest;

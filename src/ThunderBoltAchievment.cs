@@ -1,6 +1,6 @@
 /*
- * Completes on a battle win while _canWin holds, and OnBattleStart sets that flag. WaitForWin
- * treats maxValue as a number of seconds, after which it clears the flag.
+ * Completes on a battle win while _canWin holds. OnBattleStart sets that flag and restarts
+ * WaitForWin, which treats maxValue as a number of seconds, after which it clears the flag.
  */
 using System.Collections;
 using UnityEngine;
@@ -24,6 +24,7 @@ public class ThunderBoltAchievment : Achievment
     private void OnBattleStart()
     {
         _canWin = true;
+        this.RestartCoroutine(WaitForWin);
     }
 
     private IEnumerator WaitForWin()

@@ -85,6 +85,15 @@ public sealed class UIGame : MonoBehaviour
 	private UIFrameInfo _startBattleServerEvent;
 
 	[SerializeField]
+	private UIFrameInfo _battleStatsFrame;
+
+	[SerializeField]
+	private UIFrameInfo _completeGroupFrame;
+
+	[SerializeField]
+	private UIFrameInfo _loadingScreenFrame;
+
+	[SerializeField]
 	private UIClickObjectView _clickObject;
 
 	[SerializeField]
@@ -323,6 +332,21 @@ public sealed class UIGame : MonoBehaviour
 	public Coroutine ShowLoseQuest(QuestInfo questInfo, ShowOptions options = ShowOptions.None)
 	{
 		return UI.instance.Show(_questLoseFrame, options, questInfo);
+	}
+
+	public Coroutine ShowBattleStats(BattleInfo battle, bool crewDead)
+	{
+		return UI.instance.Show(_battleStatsFrame, ShowOptions.None, battle, crewDead);
+	}
+
+	public Coroutine ShowCompleteGroup(QuestGroupInfo group, ShowOptions options = ShowOptions.None)
+	{
+		return UI.instance.Show(_completeGroupFrame, options, group);
+	}
+
+	public Coroutine ShowLoadingScreen(object arg)
+	{
+		return UI.instance.Show(_loadingScreenFrame, ShowOptions.Force, arg);
 	}
 
 	public Coroutine ShowMapObject(MapObjectInfo mapObjectInfo, bool skipIfOne, ShowOptions options = ShowOptions.None)

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class UIGameUtils
 {
-	public static void UpdateSpriteByAsset(UISprite sprite, Asset asset)
+	public static void UpdateSpriteByAsset(this UISprite sprite, Asset asset)
 	{
 		AtlasSpriteInfo spriteInfo = AssetUtils.LoadSpriteOrDefault(asset);
 		sprite.atlas = spriteInfo.atlas;

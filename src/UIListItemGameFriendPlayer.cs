@@ -142,7 +142,7 @@ public class UIListItemGameFriendPlayer : UIListItem
         // shows as 13 s, and updates twice a second.
         while (oldInvite.isAlive && !oldInvite.viewed)
         {
-            var timeLeft = TimeSpan.FromSeconds(Mathf.CeilToInt(oldInvite.timeLeft));
+            var timeLeft = TimeSpan.FromSeconds(Mathf.CeilToInt((float)oldInvite.timeLeft));
             _iviteInRoomTimeLifeLabel.text = UIPortShipBuildView.TimeToText(timeLeft);
             yield return new WaitForSeconds(0.5f);
         }
@@ -232,7 +232,7 @@ public class UIListItemGameFriendPlayer : UIListItem
     {
         var player = (GameFriendPlayer)item;
         UIGame.instance.ShowWaiting();
-        yield return OnlineGameServerManager.instance.InvitePlayer(player);
+        yield return OnlineGameServerManager.instance.InvitePlayer(player, null);
         RefreshStatus();
         UIGame.instance.HideWaiting();
     }

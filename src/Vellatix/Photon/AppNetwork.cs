@@ -6,7 +6,7 @@ namespace Vellatix.Photon
 {
 	public class AppNetwork : MonoBehaviour
 	{
-		private const string PingAddress = "8.8.8.8";
+		private static readonly string PingAddress = GameSettings.Get("pingAddress", "8.8.8.8");
 		
 		public static event Action connectedNetwork;
 		public static event Action disconnectedNetwork;

@@ -10,7 +10,6 @@ using Vellatix.Data;
 using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using Vellatix.Debug;
 using Vellatix.Localization;
 
 namespace Vellatix.Photon

@@ -12,7 +12,7 @@ namespace Vellatix.Social
 {
     public abstract class FacebookSocial : SocialBase, ISocial2
     {
-        protected const string GraphURI = "https://graph.facebook.com";
+        protected static readonly string GraphURI = GameSettings.Get("graphUri", "https://graph.facebook.com");
         protected const string PathMe = "v2.2/me";
         protected const string PathFriends = "v2.2/me/friends";
         protected const string PathAvatar = "v2.2/{0}/picture?width=128&height=128";

@@ -111,6 +111,8 @@ namespace Vellatix.Social
             FacebookManager.preLoginSucceededEvent += this.OnPreLoginSucceededEvent;
             FacebookManager.sessionOpenedEvent += this.OnSessionOpenedEvent;
             FacebookManager.loginFailedEvent += this.OnLoginFailedEvent;
+            FacebookManager.reauthorizationSucceededEvent += this.OnReauthorizationSucceededEvent;
+            FacebookManager.reauthorizationFailedEvent += this.OnReauthorizationFailedEvent;
         }
 
         void OnDisable()
@@ -118,6 +120,8 @@ namespace Vellatix.Social
             FacebookManager.preLoginSucceededEvent -= this.OnPreLoginSucceededEvent;
             FacebookManager.sessionOpenedEvent -= this.OnSessionOpenedEvent;
             FacebookManager.loginFailedEvent -= this.OnLoginFailedEvent;
+            FacebookManager.reauthorizationSucceededEvent -= this.OnReauthorizationSucceededEvent;
+            FacebookManager.reauthorizationFailedEvent -= this.OnReauthorizationFailedEvent;
         }
 
         private void OnPreLoginSucceededEvent()

@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using Vellatix;
+
+/// <summary>
+/// An action configured on a quest (activate or complete actions) or elsewhere; subclasses say what
+/// it does in OnInvoke.
+/// </summary>
+public class ActionInfo : Asset
+{
+	/// <summary>
+	/// Runs the action (the name's spelling is the callers').
+	/// </summary>
+	public void Inoke()
+	{
+		OnInvoke();
+	}
+
+	protected virtual void OnInvoke()
+	{
+		// nop
+	}
+}

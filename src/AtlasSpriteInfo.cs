@@ -1,0 +1,18 @@
+/*
+ * An atlas and the name of one of its sprites (AssetUtils.LoadSpriteOrDefault).
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AtlasSpriteInfo
+{
+	public UIAtlas atlas;
+	public string spriteName;
+
+	public UIAtlas.Sprite GetAtlasSprite()
+	{
+		return atlas != null ? atlas.GetSprite(spriteName) : null;
+	}
+}

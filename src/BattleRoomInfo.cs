@@ -1,0 +1,21 @@
+/*
+ * A battle room type: the GameRoomInfo data plus the entry price and the resource it is paid in.
+ * Title, description and icon come from the asset like any other (AssetUtils).
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using Vellatix;
+using Vellatix.Photon;
+
+public class BattleRoomInfo : GameRoomInfo
+{
+	[SerializeField] private int _price;
+	[SerializeField] private Asset _resource;
+
+	public int price { get { return _price; } }
+	public Asset resource { get { return _resource; } }
+}

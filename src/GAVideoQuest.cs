@@ -1,0 +1,22 @@
+/*
+ * Video advert quest events.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using Vellatix;
+
+public class GAVideoQuest : GAEvent
+{
+	public GAVideoQuest.ActionType action;
+
+	public override string actionName { get { return action.ToString(); } }
+
+	public enum ActionType
+	{
+		VideoClick = 0,
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using Vellatix;
+
+public interface IAppPlatformable
+{
+	ImplementationAppPlatforms platforms { get; }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using Vellatix;
+
+/// <summary>
+/// The app platforms an asset is implemented on (data: names joined by ", ", e.g. "Editor, Android",
+/// or the number). Editor covers every editor platform.
+/// </summary>
+[Flags]
+public enum ImplementationAppPlatforms
+{
+	None = 0,
+	Editor = 1,
+	Android = 2,
+	IOS = 4,
+}

@@ -1,0 +1,22 @@
+/*
+ * A frame: its prefab is the asset's "prefab" resource (AssetUtils.LoadPrefab), shown on its
+ * layer (the UI's default layer when none is set).
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIFrameInfo : Asset
+{
+	[SerializeField]
+	private UILayerInfo _layer;
+
+	public UILayerInfo layer
+	{
+		get
+		{
+			return _layer;
+		}
+	}
+}

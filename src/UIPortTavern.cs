@@ -1,0 +1,18 @@
+/*
+ * Port tavern view. changeProfile asks for the player's other profiles to be looked up again
+ * (ProfileSynchronizer listens); the tavern's button sends ChangeProfile.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIPortTavern : MonoBehaviour
+{
+	public static event Action changeProfile;
+
+	void ChangeProfile()
+	{
+		changeProfile.SafeInvoke();
+	}
+}

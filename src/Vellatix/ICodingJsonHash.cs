@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+namespace Vellatix
+{
+	public interface ICodingJsonHash
+	{
+		void Encode(Hash hash);
+		void Decode(Hash hash);
+	}
+}
