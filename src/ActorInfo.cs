@@ -20,7 +20,7 @@ public class ActorInfo : Asset
 		//Если нужно взять иконку корабля игрока получаем шаблон для параметра порядкового номера иконки на основании уровня актёра
 		if (_useProfileLevelForIcon)
 		{
-			int templNumIcon = (int)Mathf.Clamp01(Profile.instance.level * 0.1f) * 5 + 1;
+			int templNumIcon = (int)(Mathf.Clamp01(Profile.instance.level * 0.1f) * 5) + 1;
 			return Load<Texture>("icon_" + templNumIcon);
 		}
 

@@ -37,6 +37,11 @@ public class Map : MonoBehaviour
 	private MapPlayerShip _playerShip;
 	[SerializeField]
 	private MapCamera _mapCamera;
+	/// <summary>
+	/// The map screen (UIMapMain's frame), shown once the map has started.
+	/// </summary>
+	[SerializeField]
+	private UIFrameInfo _mainFrame;
 
 	private IBlocker[] _blockers;
 	private IMapBlocker[] _mapBlockers;
@@ -78,6 +83,14 @@ public class Map : MonoBehaviour
 		if (_mapCamera.target == null)
 		{
 			_mapCamera.target = _playerShip.transform;
+		}
+	}
+
+	private void Start()
+	{
+		if (_mainFrame != null)
+		{
+			UI.instance.Show(_mainFrame);
 		}
 	}
 

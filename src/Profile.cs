@@ -397,7 +397,7 @@ public sealed class Profile : MonoBehaviour {
 
 			TransformUtils.ResetPR(shipGameObject.transform, _shipsRoot);
 
-			if(++num > maxShips) break;
+			if(++num >= maxShips) break;
 		}
 
 		// Clear damage

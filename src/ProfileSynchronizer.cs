@@ -106,7 +106,7 @@ public class ProfileSynchronizer : MonoBehaviour {
 
     public static void Restart() {
         // Saves before clearing the scene stack so ContinueSaved loads the imported state.
-        RegistryGame.SaveProfileData();
+        Profile.instance.Save();
         
         Scenes.instance.ClearStack();
 		

@@ -80,8 +80,15 @@ public class SailShip : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A sunk ship goes down as a DiedShip.
+	/// </summary>
 	private void OnDie()
 	{
 		_sunk = true;
+		if (GetComponent<DiedShip>() == null)
+		{
+			gameObject.AddComponent<DiedShip>();
+		}
 	}
 }

@@ -160,7 +160,7 @@ public class ServerProfile : ICodingJsonHash, IDecodingJsonHash {
 		string sShips;
 		data.TryGet("ships", out sShips, null);
 		this.ships = ShipsFromString(this.appVersion, sShips);
-	    if (!ships.Any()) {
+	    if (ships == null || !ships.Any()) {
 	        Debug.LogError("No ships, userId: " + id + " userName: " + userName);
 	    }
 		

@@ -126,9 +126,8 @@ public class SpecialOffers : MonoBehaviour
         // is five minutes, so a serverEndAt of 13:00 becomes a localEndAt of 13:05, and checks
         // against DateTime.Now still hold on a skewed clock.
         var dt = localTime - serverTime;
-        _offers = offers.Select((h) =>
+        _offers = offers.Select(FromHash).SelectNotNull().Select((offer) =>
         {
-            var offer = FromHash(h);
             offer.localStartedAt = offer.serverStartedAt + dt;
             offer.localEndAt = offer.serverEndAt + dt;
             return offer;

@@ -329,6 +329,7 @@ public partial class Storyline : MonoBehaviour
                 groupAsComplete = true;
             }
         }
+        questInfo.Complete();
 
         // teamInDanger is enumerated once. The first damaged ship, if any, is read now, and later
         // ones are read one per loop pass.

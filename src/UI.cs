@@ -308,7 +308,8 @@ public class UI : MonoBehaviour
 			if(entry.visible && entry.frame != null)
 			{
 				entry.frame.gameObject.SendMessage("OnShow", SendMessageOptions.DontRequireReceiver);
-				entry.frame.BeforeShow();
+				// OnShow may have closed the frame already.
+				if(entry.frame != null) entry.frame.BeforeShow();
 			}
 		}
 	}

@@ -420,7 +420,7 @@ public class UIFullMap : MonoBehaviour {
 
             Vector3 v = pos1 - pos2;
 
-            var angle = Vector3.Angle(v, pos2 + Vector3.right);
+            var angle = Vector3.Angle(v, Vector3.right);
             // Vector3.Angle has no sign (0 to 180), so the angle is negated when the target lies
             // below the ship.
             angle *= pos2.y <= pos1.y ? 1 : -1;

@@ -362,8 +362,9 @@ namespace UnityEngine
 				if (mb.m_Awoken) Messages.Call(mb, "OnDestroy");
 				Invokes.Cancel(mb, null);
 			}
-			c.m_Destroyed = true;
+			// Removed while still alive: Equals treats a destroyed object as null, so Remove would miss it.
 			if (c.m_GameObject != null) c.m_GameObject.m_Components.Remove(c);
+			c.m_Destroyed = true;
 		}
 		static readonly HashSet<GameObject> s_Destroying = new HashSet<GameObject>();
 		static void DestroyGameObject(GameObject root)
@@ -541,7 +542,7 @@ namespace UnityEngine
 			co.m_Done = true;
 			s_Running.Remove(co);
 			foreach (Coroutine w in s_Running.ToArray())
-				if (!w.m_Done && w.m_WaitKind == KindCoroutine && ReferenceEquals(w.m_WaitOn, co)) Step(w);
+				if (resumeWaiters && !w.m_Done && w.m_WaitKind == KindCoroutine && ReferenceEquals(w.m_WaitOn, co)) Step(w);
 		}
 
 		static void Step(Coroutine co)

@@ -43,7 +43,10 @@ namespace Host
 			Application.persistentDataPath = dataPath;
 			foreach (GameObject prefab in Resources.LoadAll<GameObject>("Boot"))
 			{
-				Object.Instantiate(prefab).name = prefab.name;
+				// The boot objects are the game's global ones: they live through scene loads.
+				Object clone = Object.Instantiate(prefab);
+				clone.name = prefab.name;
+				Object.DontDestroyOnLoad(clone);
 			}
 			PlayerLoop.RunFrame();
 		}

@@ -112,7 +112,7 @@ namespace Vellatix.Photon
 				_gameNetwork.LeaveRoom(null);
 			}
 
-			while (_gameNetwork.photonConnected && _gameNetwork.inRoom)
+			while (_gameNetwork.photonConnected && (_gameNetwork.inRoom || _gameNetwork.LeavingRoom()))
 			{
 				yield return 0;
 			}

@@ -468,6 +468,8 @@ namespace Vellatix.Photon {
 			if (gameObject == null)
 			{
 				Debug.LogError("Unknown GameRoomInfo");
+				if (_joinRoomAsync.executed)
+					_joinRoomAsync.Finish(false);
 				LeaveRoom(null);
 				return;
 			}

@@ -1,7 +1,7 @@
 /*
  * Test behaviour that creates a Photon Chat client on Awake and uses immediate-mode GUI to show
- * its state and a Connect button. Every listener callback is empty, so nothing reacts to
- * connection changes, messages or subscriptions.
+ * its state and a Connect button; Update services the client. Every listener callback is empty,
+ * so nothing reacts to connection changes, messages or subscriptions.
  */
 using ExitGames.Client.Photon.Chat;
 using UnityEngine;
@@ -16,6 +16,8 @@ namespace Vellatix.Photon
         {
             _chatClient = new ChatClient(this);
         }
+
+        void Update() { _chatClient.Service(); }
 
         void OnGUI()
         {

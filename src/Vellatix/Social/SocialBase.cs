@@ -82,6 +82,7 @@ namespace Vellatix.Social
 
         protected virtual void StartInitialization()
         {
+            OnInitialized();
         }
 
 

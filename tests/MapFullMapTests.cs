@@ -1,0 +1,86 @@
+// UIFullMap: markers placed by column and row, zoom, drag and the line to the active quest's cell.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MapFullMapTests
+{
+	static GameObject OpenFullMap()
+	{
+		GameObject frame = MapTestWorld.Open("MapFullMap");
+		PlayerLoop.RunFrames(3);
+		return frame;
+	}
+
+	static Transform Cells(GameObject frame) { return frame.transform.Find("Clip/Cells"); }
+
+	static Transform Marker(GameObject frame, string title)
+	{
+		return Cells(frame).Cast<Transform>().Single(t => t.GetComponentInChildren<UILabel>() != null && t.GetComponentInChildren<UILabel>().text == title);
+	}
+
+	[Fact]
+	public void MarkersSitAtTheirCellsAndFollowTheZoom()
+	{
+		MapTestWorld.Boot();
+		GameObject frame = OpenFullMap();
+		// 3000 × 0.5 wide over 16 columns and 12 rows: a column is 93.75, a row 125.
+		Transform cells = Cells(frame);
+		Assert.Equal(new Vector3(93.75f * 5, 125f * 4, 0), cells.GetChild(0).localPosition); // the ship
+		Assert.Equal(new Vector3(93.75f * 3, 125f * 3, 0), Marker(frame, "port_red").localPosition);
+		Assert.Equal(new Vector3(93.75f * 12, 125f * 9, 0), Marker(frame, "port_blue").localPosition);
+		Assert.Equal(new Vector3(93.75f * 8, 125f * 5, 0), Marker(frame, "cell_island").localPosition);
+		Assert.Equal(5, cells.childCount); // ship, quest marker, two ports, the island's quest; not the wreck
+
+		frame.SendMessage("ZoomIn");
+		Assert.Equal(new Vector3(1650f / 16 * 3, 1650f / 12 * 3, 0), Marker(frame, "port_red").localPosition);
+		Assert.Equal(new Vector3(0.55f, 0.55f, 1), Marker(frame, "port_red").localScale);
+		Assert.Equal(new Vector3(1650f / 16 * 5, 1650f / 12 * 4, 0), cells.GetChild(0).localPosition);
+	}
+
+	[Fact]
+	public void ZoomStopsAtTheScreenWidthAndDragStopsAtTheEdges()
+	{
+		MapTestWorld.Boot();
+		GameObject frame = OpenFullMap();
+		Transform texture = frame.transform.Find("Clip/Texture");
+		frame.SendMessage("ZoomOut");
+		Assert.Equal(1350f, texture.localScale.x, 2);
+		frame.SendMessage("ZoomOut"); // 1215 would be narrower than the 1280 wide screen
+		Assert.Equal(1350f, texture.localScale.x, 2);
+		for (int i = 0; i < 10; i++) frame.SendMessage("ZoomIn");
+		Assert.Equal(3000f, texture.localScale.x, 2);
+
+		UIPanel clip = frame.GetComponentInChildren<UIPanel>();
+		frame.SendMessage("OnMapDrag", new Vector2(0.1f, 0f));
+		float x = clip.clipRange.x;
+		frame.SendMessage("OnMapDrag", new Vector2(0.1f, 0f));
+		Assert.Equal(x + 300f, clip.clipRange.x, 2);
+		Assert.Equal(-clip.clipRange.x, clip.transform.localPosition.x, 2);
+		frame.SendMessage("OnMapDrag", new Vector2(5f, -5f));
+		Assert.Equal(3000f - 640f, clip.clipRange.x, 2);
+		Assert.Equal(360f, clip.clipRange.y, 2);
+	}
+
+	[Fact]
+	public void LineRunsFromTheShipToTheActiveQuestCell()
+	{
+		MapTestWorld.Boot();
+		QuestInfo quest = Assets.GetItem<QuestInfo>("IslandQuest");
+		Storyline.instance.activeQuest = quest;
+		GameObject frame = OpenFullMap();
+		Transform ship = Cells(frame).GetChild(0), marker = Cells(frame).GetChild(1), line = frame.transform.Find("Clip/Line");
+		Assert.True(marker.gameObject.activeSelf);
+		Assert.Equal(new Vector3(93.75f * 8, 125f * 5, 0), marker.localPosition);
+		Assert.True(line.gameObject.activeSelf);
+		Assert.Equal(ship.position, line.position);
+		Vector3 v = marker.position - ship.position;
+		Assert.Equal(Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg, line.eulerAngles.z, 2);
+		Assert.Equal(v.magnitude * 384, line.localScale.x, 1);
+
+		// Without an active quest the marker goes.
+		Storyline.instance.activeQuest = null;
+		frame = OpenFullMap();
+		Assert.False(Cells(frame).GetChild(1).gameObject.activeSelf);
+	}
+}

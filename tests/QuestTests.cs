@@ -1,0 +1,106 @@
+using System;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Drives quests as the player does: the start window's Play button, the windows' close buttons.</summary>
+static class QuestFlow
+{
+	public static QuestInfo Get(string name) => Assets.GetItem<QuestInfo>(name);
+
+	/// <summary>A new device, booted until the start quest's window is up.</summary>
+	public static void Boot()
+	{
+		World.Boot();
+		World.RunUntil(() => Shown("QuestStart"));
+	}
+
+	/// <summary>The app closed and started again on the same device (its saved data read back).</summary>
+	public static void Restart()
+	{
+		foreach (FieldInfo field in typeof(RegistryGame).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			if (field.FieldType == typeof(Node)) field.SetValue(null, null);
+		GameHost.Boot(RuntimePlatform.WindowsEditor, Application.persistentDataPath);
+		World.RunUntil(() => Shown("QuestStart"));
+	}
+
+	public static bool Shown(string frame) => UI.instance.IsShowed(Assets.GetItem<UIFrameInfo>(frame));
+
+	/// <summary>Waits for the frame and presses its close button.</summary>
+	public static void Close(string frame)
+	{
+		World.RunUntil(() => Shown(frame));
+		UI.instance.GetCurrentFrame(Assets.GetItem<UIFrameInfo>(frame).layer).SendMessage("Hide");
+	}
+
+	/// <summary>Plays a quest that wins at once and closes its complete window and the loading screen.</summary>
+	public static void Win(QuestInfo quest, string window = "QuestComplete")
+	{
+		Storyline.instance.StartPlayQuest(quest);
+		Close(window);
+		Close("Loading");
+	}
+}
+
+public class QuestTests
+{
+	[Fact]
+	public void WinningAQuestPaysItsRewardsAndPrizesAndOpensItsBranches()
+	{
+		QuestFlow.Boot();
+		Profile profile = Profile.instance;
+		QuestInfo fork = QuestFlow.Get("Fork");
+		int money = profile.money, experience = profile.experiense;
+		AAbility unlocked = null;
+		Action<AAbility> onUnlock = a => unlocked = a;
+		Messenger.AddListener(AAbility.EventType.Unlock, onUnlock);
+		try { QuestFlow.Win(fork); }
+		finally { Messenger.RemoveListener(AAbility.EventType.Unlock, onUnlock); }
+
+		Assert.Equal(QuestState.Completed, fork.state);
+		Assert.Equal((money + 30, experience + 10), (profile.money, profile.experiense));
+		Assert.Single(profile.ships);
+		Assert.Equal(3, profile.GetComponent<ProfileCargo>().GetCount(Assets.GetItem<GoodInfo>("Rum")));
+		Assert.Same(Assets.GetItem<AAbility>("Tornado"), unlocked);
+		Assert.Equal(QuestState.Active, QuestFlow.Get("Left").state);
+		Assert.Equal(QuestState.Active, QuestFlow.Get("Right").state);
+		Assert.False(fork.canPlay);
+	}
+
+	[Theory, InlineData(true), InlineData(false)]
+	public void AnAlternativeClosesTheOtherBranchAndWhatFollowsIt(bool takeLeft)
+	{
+		QuestFlow.Boot();
+		QuestInfo left = QuestFlow.Get("Left"), right = QuestFlow.Get("Right"), join = QuestFlow.Get("Join"), cove = QuestFlow.Get("Cove");
+		QuestCellInfo cell = Assets.GetItem<QuestCellInfo>("CoveCell");
+		Assert.False(left.canPlay);
+		QuestFlow.Get("Fork").Complete();
+		Assert.True(left.canPlay && right.canPlay);
+		Assert.False(join.canPlay);
+		Assert.Null(cell.GetItem());
+
+		(takeLeft ? left : right).Complete();
+
+		Assert.False((takeLeft ? right : left).canPlay);
+		Assert.True(join.canPlay); // a closed prev does not hold its follower back
+		Assert.Equal(QuestState.Active, join.state);
+		Assert.Equal(!takeLeft, cove.canPlay); // Cove follows Right only
+		Assert.Equal(takeLeft ? null : Assets.GetItem<CellItemInfo>("IslandItem"), cell.GetItem());
+	}
+
+	[Fact]
+	public void ARepeatableQuestComesBackOnlyAfterItsDelay()
+	{
+		QuestFlow.Boot();
+		QuestInfo daily = QuestFlow.Get("Daily");
+		int money = Profile.instance.money;
+
+		QuestFlow.Win(daily);
+
+		Assert.Equal((QuestState.Active, 1, money + 10), (daily.state, daily.completeCount, Profile.instance.money));
+		Assert.False(daily.canPlay);
+		daily.lastCompleteTime = TimeManager.now.AddSeconds(-daily.secondsToRepeat - 1);
+		Assert.True(daily.canPlay);
+	}
+}
