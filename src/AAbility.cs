@@ -1,10 +1,5 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 /// <summary>
 /// An ability the player can unlock (quest prizes, profile import). Whether it is unlocked lives

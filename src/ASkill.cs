@@ -1,10 +1,5 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 /// <summary>
 /// A skill that improves a value of a ship's parts. The player's level of the skill (set through

@@ -1,11 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
-
 /// <summary>
 /// An action configured on a quest (activate or complete actions) or elsewhere; subclasses say what
 /// it does in OnInvoke.

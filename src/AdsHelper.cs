@@ -2,13 +2,6 @@
  * Advert switches. skipAds is set before a dialog of another app (the Facebook ones) opens, so
  * the return from it is not taken for a new session that shows an advert.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class AdsHelper
 {

@@ -3,13 +3,6 @@
  * (EventType) with the GAEvent as its argument; AnalyticsController subscribes the service
  * registered for that event type. With no controller the event reaches no one.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class AnalyticsHelper
 {

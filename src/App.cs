@@ -3,8 +3,6 @@
  * network monitor (AppNetwork) last found it. App starts that monitor.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Vellatix.Photon;
 

@@ -19,11 +19,8 @@
  *   cached, so it follows the profile data when that is cleared or reloaded.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class Asset : ScriptableObject

@@ -3,12 +3,8 @@
  * on first use.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class Assets
 {

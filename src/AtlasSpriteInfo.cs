@@ -1,10 +1,6 @@
 /*
  * An atlas and the name of one of its sprites (AssetUtils.LoadSpriteOrDefault).
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
 
 public class AtlasSpriteInfo
 {

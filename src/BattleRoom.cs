@@ -5,11 +5,8 @@
  * playersAndBots.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 using Vellatix.Photon;
 

@@ -3,12 +3,7 @@
  * Title, description and icon come from the asset like any other (AssetUtils).
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 using Vellatix.Photon;
 
 public class BattleRoomInfo : GameRoomInfo

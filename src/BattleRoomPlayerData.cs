@@ -3,11 +3,7 @@
  * hash (userName, facebookId, userAvatar by asset name) in the player's room properties.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 using Vellatix.Social;
 

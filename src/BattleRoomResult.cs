@@ -3,11 +3,8 @@
  * (for example "infiniteBattleScores").
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class BattleRoomResult

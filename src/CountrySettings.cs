@@ -3,11 +3,7 @@
  * yet, so the whole hash is kept as it came and shown by ToString.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class CountrySettings : ICodingJsonHash, IDecodingJsonHash

@@ -1,10 +1,5 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 /// <summary>
 /// A hit, sent upwards from what was hit as the OnDamage message: how hard, by whom, and where.

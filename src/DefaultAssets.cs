@@ -3,12 +3,7 @@
  * "avatar" texture.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class DefaultAssets : Asset
 {

@@ -2,13 +2,6 @@
  * An analytics event: its kind is the subclass (the category) and its action, with an optional
  * label and value. ToString gives "category:action:label:value" for the services' logs.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class GAEvent
 {

@@ -1,13 +1,6 @@
 /*
  * General gameplay events.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class GAGamePlayGeneral : GAEvent
 {

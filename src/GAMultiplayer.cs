@@ -1,13 +1,6 @@
 /*
  * Multiplayer events.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class GAMultiplayer : GAEvent
 {

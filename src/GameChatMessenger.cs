@@ -4,12 +4,7 @@
  * marked viewed, which ends it for GetInviteTo and for the friend entry's countdown.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 using Vellatix.Photon;
 
 public class GameChatMessenger : ChatMessenger

@@ -3,13 +3,6 @@
  * Facebook id. The game status follows the chat status when one has arrived (Photon Chat's
  * numbers: 0 offline, 2 online, 6 playing) and otherwise what Photon's friend lookup said.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 using Vellatix.Photon;
 
 public class GameFriendPlayer : FriendPlayer

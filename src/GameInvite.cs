@@ -3,11 +3,7 @@
  * room type's id in its data.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 using Vellatix.Photon;
 

@@ -4,12 +4,7 @@
  * invitations the player has received.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 using Vellatix.Social;
 
 public class GameNetworkHelper : MonoBehaviour

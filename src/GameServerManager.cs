@@ -10,9 +10,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 using Vellatix.Social;
 
 public class GameServerManager : MonoBehaviour

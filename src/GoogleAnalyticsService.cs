@@ -4,12 +4,7 @@
  * is given.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class GoogleAnalyticsService : AbstractAnalyticsService
 {

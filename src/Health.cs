@@ -1,10 +1,5 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 /// <summary>
 /// A floating repair pickup that a Harvester picks up: it repairs life points of a damaged ship and

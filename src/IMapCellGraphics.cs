@@ -1,11 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
-
 /// <summary>
 /// What MapWorld draws on a cell while it is in view: the item (null for none), its height offset
 /// and its rotation around the vertical axis in degrees.

@@ -1,11 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
-
 /// <summary>
 /// Something bought with real money through Purchases: its store product name, whether the store
 /// may sell it again, its price, and what it gives once paid (Use).

@@ -1,11 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
-
 /// <summary>
 /// The task of an infinite battle: it sends Start when it starts and never completes, so the
 /// battle goes on until the player's fleet is lost.

@@ -2,10 +2,6 @@
  * The tilt control setting, kept in the app data ("accelEnabled", on by default). A change is
  * saved and sent as AccelEnableChanged with the new value.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
 
 public static class InputSettings
 {

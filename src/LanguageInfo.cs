@@ -4,11 +4,7 @@
  * ("language"), else the first LanguageInfo asset.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class LanguageInfo : Asset

@@ -3,11 +3,7 @@
  * public stats, as the "leaderboard*" commands answer them.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class LeaderboardItem : IDecodingJsonHash

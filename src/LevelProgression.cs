@@ -2,13 +2,6 @@
  * Level progression analytics: each completed quest is reported with the player's level and
  * experience at that moment.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class LevelProgression
 {

@@ -6,12 +6,8 @@
  * whose argument is of its type (or null for a reference type). Nobody listening is fine.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class Messenger
 {

@@ -4,13 +4,9 @@
  * type, or failing that its nearest base type, then an interface it implements.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class MethodDictionary
 {

@@ -2,10 +2,6 @@
  * The music setting, kept in the app data ("musicEnabled", on by default). A change is saved and
  * sent as MusicEnableChanged with the new value.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
 
 public static class Music
 {

@@ -3,13 +3,6 @@
  * bots. The master's StartGame reaches every player through the server, so all of them mark the
  * game started and inited at the same server time; FinishGame leaves the room.
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 using Vellatix.Photon;
 
 public class NetworkBattleRoom : BattleRoom

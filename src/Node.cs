@@ -16,14 +16,12 @@
  * "Decode" with the node, so components keep their own keys beside "asset".
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
 using ClrUnity;
 using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class Node

@@ -1,11 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
-
 /// <summary>
 /// A ship of the player's fleet at sea: isPlayerShip is true for it, and its Target takes the
 /// sail controller's player party.

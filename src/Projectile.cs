@@ -1,10 +1,6 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using Vellatix;
 
 /// <summary>
 /// A shot in flight (cannon balls). Reset launches it from a point with a velocity; its body then

@@ -6,12 +6,7 @@
  * "specialOffers"), so they are saved with SaveGlobalData.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class RegistryGame
 {

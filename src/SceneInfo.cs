@@ -3,8 +3,6 @@
  * and whether it takes part in the saved scene stack (map and port do, battles do not).
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class SceneInfo : Asset

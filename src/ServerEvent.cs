@@ -4,11 +4,8 @@
  * the subtype when FromHash decodes a list: "gift" or "battle".
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class ServerEvent

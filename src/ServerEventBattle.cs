@@ -2,11 +2,7 @@
  * A raid by another player that took "amount" money from this one.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class ServerEventBattle : ServerEvent

@@ -3,11 +3,7 @@
  * name, "amount" the count).
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public class ServerEventGift : ServerEvent

@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 
 /// <summary>
 /// A battle's task: completed once no enemy of the player's side is left afloat (every enemy

@@ -4,11 +4,8 @@
  * the special resource are named by the captions of the profile's resource assets.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using Vellatix;
 
 public static class TextGame

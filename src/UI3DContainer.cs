@@ -4,8 +4,6 @@
  * NGUI's hierarchy, when none is set).
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UI3DContainer : MonoBehaviour

@@ -3,8 +3,6 @@
  * button is hidden.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButtonResource : MonoBehaviour

@@ -3,8 +3,6 @@
  * layer (the UI's default layer when none is set).
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIFrameInfo : Asset

@@ -2,10 +2,6 @@
  * A UI layer: each layer keeps its own stack of frames, so a frame shown on one layer does not
  * hide the frames of another (messages and splashes over the screen frames).
  */
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
 
 public class UILayerInfo : Asset
 {

@@ -4,8 +4,6 @@
  * _selectedRoot, when set, shows while it is selected.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIListItem : MonoBehaviour

@@ -2,8 +2,6 @@
  * A rival's marker on the map: the rival's name and level from its server profile.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIMapBattleCellView : MonoBehaviour

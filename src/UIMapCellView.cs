@@ -2,8 +2,6 @@
  * A cell's marker on the full map: its title and its sprite.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIMapCellView : MonoBehaviour

@@ -3,8 +3,6 @@
  * a tap on it (OnClick, or a button sending Skip) ends it early.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIMessageSplash : MonoBehaviour

@@ -2,8 +2,6 @@
  * Port shipyard view; its time format is shared by the other countdowns.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPortShipBuildView : MonoBehaviour

@@ -3,8 +3,6 @@
  * (ProfileSynchronizer listens); the tavern's button sends ChangeProfile.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPortTavern : MonoBehaviour

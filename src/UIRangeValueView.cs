@@ -3,8 +3,6 @@
  * label as "value/max" (or _format with {0} value, {1} max, {2} min).
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIRangeValueView : MonoBehaviour

@@ -3,12 +3,7 @@
  * app. The count is kept in the global game data under "VellatixAnalytics".
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public class VellatixAnalytics : MonoBehaviour
 {

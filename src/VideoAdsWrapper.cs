@@ -4,12 +4,7 @@
  * reports it watched on the next frame.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 public static class VideoAdsWrapper
 {

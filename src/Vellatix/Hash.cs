@@ -8,13 +8,10 @@
  * kept by reference, so later changes to it show in this hash.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 
 namespace Vellatix
 {

@@ -3,12 +3,7 @@
  * its state and player, login and logout, avatars, friends, leaderboards and achievements.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 namespace Vellatix.Social
 {

@@ -4,12 +4,7 @@
  * SocialBase implements it, and FacebookSocial names it again.
  */
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using Vellatix;
 
 namespace Vellatix.Social
 {
