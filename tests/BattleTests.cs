@@ -108,6 +108,7 @@ public class BattleTests
 		try
 		{
 			Battery mine = Sea.Player.GetComponentInChildren<Battery>(), theirs = Sea.Enemy.GetComponentInChildren<Battery>();
+			World.RunUntil(() => mine.readyToFire && theirs.readyToFire);
 			mine.FireAt(Sea.Enemy.transform.position);
 			mine.FireAt(Sea.Enemy.transform.position); // still recharging
 			theirs.FireAt(Sea.Player.transform.position);
@@ -131,6 +132,7 @@ public class BattleTests
 		Sea.Play(DefaultAssets.startQuest);
 		Battery battery = Sea.Player.GetComponentInChildren<Battery>();
 		Transform t = battery.transform;
+		World.RunUntil(() => battery.readyToFire);
 		bool Aim(float x, float z, out Vector3 p) => battery.GetFirePoint(t.TransformPoint(new Vector3(x, 0f, z)), Vector3.zero, out p);
 
 		Assert.True(Aim(0f, 8f, out Vector3 point)); // ahead, in range: the target itself

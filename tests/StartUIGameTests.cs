@@ -49,6 +49,22 @@ public class StartUIGameTests
 	}
 
 	[Fact]
+	public void AQuestionRunsThePlayersAnswerAndPlayStartsTheQuest()
+	{
+		World.Boot();
+		World.RunUntil(() => Top() == "QuestStart");
+		string answer = null;
+		G.ShowQuestion("Sail?", new StaticCodingCommand(() => answer = "yes"), new StaticCodingCommand(() => answer = "no"));
+		Assert.Equal("Sail?", Label("Question/Text"));
+		UI.instance.GetCurrentFrame(null).SendMessage("Decline");
+		PlayerLoop.RunFrames(5);
+		Assert.Equal("no", answer);
+		Assert.Equal("QuestStart", Top());
+		UI.instance.GetCurrentFrame(null).SendMessage("Play");
+		World.RunUntil(() => !Scenes.instance.sceneLoading && Scenes.instance.currentScene.name == "Battle");
+	}
+
+	[Fact]
 	public void SplashesShowFirstInFirstOutForTheirTime()
 	{
 		World.Boot();
