@@ -15,7 +15,6 @@ static class Sea
 	/// <summary>A new device, booted until the start quest's window is up.</summary>
 	public static void Boot()
 	{
-		PlayerLoop.Reset(); // the last world's teardown may read the old saved data back
 		World.Boot();
 		World.RunUntil(() => Shown("QuestStart"));
 	}

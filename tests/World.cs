@@ -15,6 +15,7 @@ static class World
 	/// </summary>
 	public static void Boot(RuntimePlatform platform = RuntimePlatform.WindowsEditor)
 	{
+		PlayerLoop.Reset(); // the last world's teardown may read its saved data back
 		foreach (FieldInfo field in typeof(RegistryGame).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 		{
 			if (field.FieldType == typeof(Node)) field.SetValue(null, null);
