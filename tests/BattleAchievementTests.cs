@@ -64,13 +64,16 @@ public class BattleAchievementTests
 		Sea.Use<TornadoAbility>();
 		Life life = Sea.Player.GetComponentInParent<Life>();
 		DropPoint mortar = Object.FindObjectOfType<DropPoint>();
-		for (int i = 0; i < 30 && life.damage == 0f; i++)
+		float before = life.damage; // hits from the battles before may remain
+		for (int i = 0; i < 30 && life.damage == before; i++)
 		{
 			mortar.Drop(Resources.Load<CannonBall>("Prefabs/Battle/CannonBall"), 10f, 10f);
 			PlayerLoop.RunSeconds(1.5f);
 		}
-		Assert.True(life.damage > 0f);
-		Sea.Player.GetComponentInChildren<Battery>().FireAt(Sea.Enemy.transform.position);
+		Assert.True(life.damage > before);
+		Battery gun = Sea.Player.GetComponentInChildren<Battery>();
+		World.RunUntil(() => gun.readyToFire);
+		gun.FireAt(Sea.Enemy.transform.position);
 		Sea.SinkEnemy(); // abilities used after a shot still don't count
 		World.RunUntil(() => join.state == QuestState.Completed);
 		Assert.False(Get("DryVictory").isCompleted);

@@ -16,6 +16,7 @@ static class World
 	public static void Boot(RuntimePlatform platform = RuntimePlatform.WindowsEditor)
 	{
 		PlayerLoop.Reset(); // the last world's teardown may read its saved data back
+		UnityEngine.Random.seed = 7; // the same shots and scatter on every run
 		foreach (FieldInfo field in typeof(RegistryGame).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 		{
 			if (field.FieldType == typeof(Node)) field.SetValue(null, null);
