@@ -76,7 +76,8 @@ public class MapFullMapTests
 		Assert.Equal(ship.position, line.position);
 		Vector3 v = marker.position - ship.position;
 		Assert.Equal(Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg, line.eulerAngles.z, 2);
-		Assert.Equal(v.magnitude * 384, line.localScale.x, 1);
+		// The UI root scales pixels to 2 / 720 world units; the line's own 768 high UI makes it 768 / 720 long.
+		Assert.Equal((marker.localPosition - ship.localPosition).magnitude * 768 / 720, line.localScale.x, 1);
 
 		// Without an active quest the marker goes.
 		Storyline.instance.activeQuest = null;

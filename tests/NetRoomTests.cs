@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using ExitGames.Client.Photon;
+using Host;
 using UnityEngine;
 using Vellatix;
 using Vellatix.Photon;
@@ -112,6 +113,30 @@ public class NetRoomTests
 			Assert.True(GameRoom.instance == null);
 		}
 		finally { GameNetwork.joinRoomFailed -= onFailed; }
+	}
+
+	[Fact]
+	public void WithoutAPingReplyTheGameIsOffline()
+	{
+		Assert.NotNull(GameHost.server); // the start's settings are registered with the server stand-in
+		TextAsset settings = Resources.Load<TextAsset>("GameSettings");
+		// A documentation address (TEST-NET-3): no echo ever comes back.
+		Resources.Register("GameSettings", new TextAsset(settings.text.Replace("\"pingAddress\": \"127.0.0.1\"", "\"pingAddress\": \"203.0.113.1\"")));
+		int offline = 0;
+		Action onOffline = () => offline++;
+		AppNetwork.disconnectedNetwork += onOffline;
+		try
+		{
+			World.Boot();
+			World.RunUntil(() => AppNetwork.instance.started);
+			Assert.False(App.instance.hasInternet);
+			Assert.Equal(1, offline);
+		}
+		finally
+		{
+			AppNetwork.disconnectedNetwork -= onOffline;
+			Resources.Register("GameSettings", settings);
+		}
 	}
 
 	[Fact]

@@ -91,16 +91,14 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		static string s_Id;
+		/// <summary>Unless set, derived from Application.persistentDataPath: a data folder is a device.</summary>
 		public static string deviceUniqueIdentifier
 		{
 			get
 			{
-				if (s_Id == null)
-				{
-					int h = 17; foreach (char c in Environment.MachineName + Environment.UserName) h = h * 31 + c;
-					s_Id = "standin-" + ((uint)h).ToString("x8");
-				}
-				return s_Id;
+				if (s_Id != null) return s_Id;
+				int h = 17; foreach (char c in Path.GetFullPath(Application.persistentDataPath)) h = h * 31 + c;
+				return "standin-" + ((uint)h).ToString("x8");
 			}
 			set { s_Id = value; }
 		}

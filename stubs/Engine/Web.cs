@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: WWW (real HTTP via HttpClient, file:// reads), WWWForm, Ping (real ICMP echo).
+// Stand-in for UnityEngine: WWW (real HTTP via HttpClient, file:// reads), WWWForm, Ping (real ICMP echo; done only when a reply came).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -158,7 +158,8 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A real ICMP echo to the address (via System.Net.NetworkInformation.Ping).</summary>
+	/// <summary>A real ICMP echo to the address (via System.Net.NetworkInformation.Ping); as in Unity, isDone stays false
+	/// when no reply comes.</summary>
 	public sealed class Ping
 	{
 		readonly string m_Ip;
@@ -174,11 +175,14 @@ namespace UnityEngine
 					using (System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping())
 					{
 						var reply = await p.SendPingAsync(address, 2000).ConfigureAwait(false);
-						if (reply.Status == System.Net.NetworkInformation.IPStatus.Success) m_Time = (int)reply.RoundtripTime;
+						if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
+						{
+							m_Time = (int)reply.RoundtripTime;
+							m_Done = true;
+						}
 					}
 				}
 				catch { m_Time = -1; }
-				finally { m_Done = true; }
 			});
 			Web.Track(t);
 		}

@@ -1,5 +1,5 @@
 // Stand-in for NGUI 2.x (Tasharen Entertainment's UI plug-in): only the widgets and members the
-// game uses. The widgets hold what is set on them and draw nothing.
+// game uses. The widgets hold what is set on them and draw nothing; UIRoot scales the UI as NGUI's does.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -142,6 +142,13 @@ public class UIAtlas : MonoBehaviour
 public class UIRoot : MonoBehaviour
 {
 	public int manualHeight = 720;
+
+	/// <summary>As NGUI's fixed-size root: the UI's units are pixels of a screen manualHeight high.</summary>
+	void Update()
+	{
+		float size = 2f / manualHeight;
+		transform.localScale = new Vector3(size, size, size);
+	}
 }
 
 /// <summary>NGUI's event camera, put beside a Camera; it sends no events here.</summary>

@@ -1,10 +1,12 @@
 // Stand-in for the Prime31 plug-ins: Facebook for Android (namespace Prime31), Google Play Game
 // Services and Google Cloud Messaging (global classes), and the P31 namespace the game imports.
 // Sign-ins succeed for the test player of PluginStandIn and fire the plug-ins' events on the next
-// frame; screens and dialogs are recorded in PluginStandIn.requests and show nothing.
+// frame; the Facebook session is kept with the game's saved data until logout; screens and dialogs
+// are recorded in PluginStandIn.requests and show nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace P31
@@ -59,11 +61,11 @@ namespace Prime31
 
 		public static bool initialized { get; private set; }
 
-		/// <summary>Opens (true) or closes the test player's session as if it had been kept from an earlier run.</summary>
-		public static void SetSessionValid(bool valid)
+		/// <summary>The session is kept on the device, as the plug-in keeps it: the access token, then one
+		/// permission a line, in FacebookSession.txt beside the game's saved data, from login until logout.</summary>
+		private static string SessionFile
 		{
-			_sessionValid = valid;
-			if (!valid) _permissions.Clear();
+			get { return Path.Combine(Application.persistentDataPath, "FacebookSession.txt"); }
 		}
 
 		internal static void ResetSession()
@@ -73,9 +75,21 @@ namespace Prime31
 			initialized = false;
 		}
 
+		/// <summary>Opens the session kept from an earlier run on this device, if any.</summary>
 		public static void init(bool printDebugOutput)
 		{
 			initialized = true;
+			if (!File.Exists(SessionFile)) return;
+			string[] lines = File.ReadAllLines(SessionFile);
+			PluginStandIn.facebookAccessToken = lines[0];
+			_sessionValid = true;
+			_permissions.Clear();
+			AddPermissions(lines.Skip(1).ToArray());
+		}
+
+		private static void SaveSession()
+		{
+			File.WriteAllLines(SessionFile, new[] { PluginStandIn.facebookAccessToken }.Concat(_permissions));
 		}
 
 		public static bool isSessionValid()
@@ -105,6 +119,7 @@ namespace Prime31
 				}
 				_sessionValid = true;
 				AddPermissions(permissions);
+				SaveSession();
 				FacebookManager.RaisePreLogin();
 				FacebookManager.RaiseSessionOpened();
 			});
@@ -126,6 +141,7 @@ namespace Prime31
 				}
 				_sessionValid = true;
 				AddPermissions(permissions);
+				SaveSession();
 				if (reauthorize)
 				{
 					FacebookManager.RaiseReauthorized();
@@ -148,6 +164,7 @@ namespace Prime31
 			PluginStandIn.Record("FacebookAndroid", "logout");
 			_sessionValid = false;
 			_permissions.Clear();
+			File.Delete(SessionFile);
 		}
 
 		public static void showDialog(string dialogType, Dictionary<string, string> options)

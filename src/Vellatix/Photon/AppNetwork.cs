@@ -6,7 +6,7 @@ namespace Vellatix.Photon
 {
 	public class AppNetwork : MonoBehaviour
 	{
-		private static readonly string PingAddress = GameSettings.Get("pingAddress", "8.8.8.8");
+		private static string PingAddress { get { return GameSettings.Get("pingAddress", "8.8.8.8"); } }
 		
 		public static event Action connectedNetwork;
 		public static event Action disconnectedNetwork;
