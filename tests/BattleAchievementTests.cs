@@ -42,6 +42,21 @@ public class BattleAchievementTests
 	}
 
 	[Fact]
+	public void EnteringAPortFromTheMapCountsItOnce()
+	{
+		BootPastTutorial();
+		PortCellInfo red = Assets.GetItem<PortCellInfo>("PortRed");
+		for (int visit = 0; visit < 2; visit++)
+		{
+			ScenesGame.instance.LoadMap();
+			World.RunUntil(() => Map.instance != null && !Scenes.instance.sceneLoading && MapTestWorld.Shows("MapMain"));
+			MapTestWorld.Tap(Map.instance, red.col, red.row);
+			World.RunUntil(() => Port.instance != null && Scenes.instance.state == Scenes.SceneState.Ready);
+		}
+		Assert.Equal((1, 1), (Get("Explorer").currentValue, Get("WindCatcher").currentValue));
+	}
+
+	[Fact]
 	public void AWinAfterTheTimeLimitIsNoThunderBolt()
 	{
 		BootPastTutorial();

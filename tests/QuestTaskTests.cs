@@ -33,7 +33,7 @@ public class QuestTaskTests
 		Assets.GetSingleton<MapInfo>().SetPlayerCoord(port.col, port.row, 0);
 		ScenesGame.instance.LoadPort(port, null);
 		World.RunUntil(() => Scenes.instance.state == Scenes.SceneState.Ready && Scenes.instance.currentScene.name == "Port");
-		new GameObject("Port").AddComponent<Port>(); // the port scene's controller
+		Assert.Same(port, Port.instance.portCellInfo); // the port scene's controller, on the player's cell
 		bool won = false;
 		Action onWin = () => won = true;
 		Messenger.AddListener(SailQuestTasks.EventType.CompleteAllTasks, onWin);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using Host;
 using ServerStandIn;
@@ -243,37 +242,31 @@ public class SocialServerTests : IDisposable
 	}
 
 	[Fact]
-	public void MapEventRoundAppliesGiftsAndRaids()
+	public void TheMapShowsRivalsAndAppliesGiftsAndRaids()
 	{
 		string device = NewId("social");
+		AddProfile("Anne", 1, Data(1, "Brig|1", 10), NewId("rival"));
 		foreach (string e in new[] { "{\"type\":\"gift\",\"resource\":\"Money\",\"amount\":50}", "{\"type\":\"gift\",\"resource\":\"Special\",\"amount\":3}", "{\"type\":\"battle\",\"senderName\":\"Rival\",\"amount\":20}" })
 			S.AddEvent(device, e);
-		Boot(device);
-		World.RunUntil(() => UI.instance.IsShowed(Assets.GetItem<UIFrameInfo>("QuestStart")));
-		UI.instance.ShowPrev(ShowOptions.HideImmediate | ShowOptions.Force);
-		foreach (QuestInfo quest in Assets.GetItems<QuestInfo>().Where(q => q.autoStart)) quest.state = QuestState.Completed;
-		Profile.instance.AddShip(Assets.GetItem<ShipInfo>("Brig"));
-		Profile.instance.ContinueSaved();
-		World.RunUntil(() => Map.instance != null && Scenes.instance.state == Scenes.SceneState.Ready);
-
-		// The map scene's server object, wired to the scene's map as the scene would.
-		var go = new GameObject("MapGameServer");
-		go.SetActive(false);
-		MapGameServer server = go.AddComponent<MapGameServer>();
-		foreach (var field in new[] { "_map", "_mapWorld" })
-		{
-			FieldInfo f = typeof(MapGameServer).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-			f.SetValue(server, field == "_map" ? (object)Map.instance : UnityEngine.Object.FindObjectOfType<MapWorld>());
-		}
-		int rivals = S.rivalsCount;
-		S.rivalsCount = 0;
+		SystemInfo.deviceUniqueIdentifier = device;
+		Map map = MapTestWorld.Boot();
 		int money = Profile.instance.money, spec = Profile.instance.specRes;
-		try
-		{
-			go.SetActive(true);
-			World.RunUntil(() => Profile.instance.money != money, 3000);
-		}
-		finally { S.rivalsCount = rivals; }
+
+		// The map scene's server object places the rivals away from the ship; a tap on one's cell
+		// sails next to it, shows its badge and offers the battle.
+		int[] rivals = null;
+		World.RunUntil(() => (rivals = Enumerable.Range(0, map.cols * map.rows).Where(MapGameServer.instance.GetBlock).ToArray()).Any());
+		Assert.Equal(GameServerManager.instance.enemiesProfiles.Count(), rivals.Length);
+		Assert.Contains(GameServerManager.instance.enemiesProfiles, p => p.userName == "Anne");
+		int rival = rivals.OrderBy(i => map.Distance(i, map.playerShip.mapIndex)).First(), col, row;
+		map.mapInfo.ToCoord(rival, out col, out row);
+		MapTestWorld.Tap(map, col, row);
+		World.RunUntil(() => MapTestWorld.Shows("StartServerProfile"));
+		Assert.Equal(1, map.Distance(map.playerShip.mapIndex, rival));
+		string[] names = GameServerManager.instance.enemiesProfiles.Select(p => p.userName).ToArray();
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<UILabel>(), l => l.GetComponentInParent<UIMapBattleCellView>() != null && names.Contains(l.text));
+
+		World.RunUntil(() => Profile.instance.money != money, 3000);
 		Assert.Equal(money + 50 - 20, Profile.instance.money);
 		Assert.Equal(spec + 3, Profile.instance.specRes);
 		lock (S.syncRoot)
