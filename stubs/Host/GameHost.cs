@@ -1,6 +1,7 @@
 // The host program's part of the start (stand-in for Unity's player): runs the game server
-// stand-in on a free loopback port, points the game at it through the "GameSettings" text
-// resource, and creates the first scene's objects from the prefabs under Resources/Boot.
+// stand-in on a free loopback port (with the profiles and events of the state file, when one is
+// named and exists), points the game at it through the "GameSettings" text resource, and creates
+// the first scene's objects from the prefabs under Resources/Boot.
 using System.IO;
 using ServerStandIn;
 using UnityEngine;
@@ -11,6 +12,9 @@ namespace Host
 	{
 		static GameServerHost _server;
 
+		/// <summary>The server stand-in's state file (profiles, events), or null: loaded at the start.</summary>
+		public static string serverState;
+
 		/// <summary>The server stand-in, started once per process.</summary>
 		public static GameServerHost server
 		{
@@ -19,6 +23,7 @@ namespace Host
 				if (_server == null)
 				{
 					_server = new GameServerHost().Start();
+					if (serverState != null && File.Exists(serverState)) _server.Load(serverState);
 					string settings = "{\"serverPath\": \"" + _server.gameServerUrl + "\", \"graphUri\": \"" + _server.graphUrl
 						+ "\", \"pingAddress\": \"127.0.0.1\"}";
 					Resources.Register("GameSettings", new TextAsset(settings));

@@ -1,5 +1,6 @@
 // The start (stand-in for Unity's player): boots the game, runs the player loop at a fixed frame
-// time and reads the player's input as lines; prints the log, frames shown and label texts.
+// time and reads the player's input as lines; prints the log, frames shown and label texts. At the
+// end it writes the server stand-in's state back to the --server file, if one is named.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,6 +23,8 @@ namespace Host
 				if (args[i] == "--platform") platform = args[i + 1] == "Android" ? RuntimePlatform.Android : RuntimePlatform.WindowsEditor;
 				else if (args[i] == "--frames") idleFrames = int.Parse(args[i + 1]);
 				else if (args[i] == "--data") dataPath = args[i + 1];
+				else if (args[i] == "--device") SystemInfo.deviceUniqueIdentifier = args[i + 1];
+				else if (args[i] == "--server") GameHost.serverState = args[i + 1];
 			}
 			UILabel.textChanged += label =>
 			{
@@ -45,6 +48,7 @@ namespace Host
 			for (int i = 0; i < idleFrames && !PlayerLoop.quitRequested; i++) PlayerLoop.RunFrame();
 			PlayerLoop.Quit();
 			GameHost.server.Stop();
+			if (GameHost.serverState != null) GameHost.server.Save(GameHost.serverState);
 			return 0;
 		}
 
