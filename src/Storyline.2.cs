@@ -10,8 +10,8 @@ public partial class Storyline
 	/// CoCompleteQuest). The group's quests that are still None and can now be played are activated:
 	/// first those that follow the won quest's own prev quests (prevs: its alternatives), then the
 	/// others, each in treeHeight order, so the first one shown by default takes over the view. Then
-	/// the shown quest is checked again and, unless the group has no cells to build
-	/// (QuestGroupInfo.noCells), the map is loaded so the group's quest cells appear on it.
+	/// the shown quest is checked again, the map is loaded (QuestGroupInfo.noCells only skips the
+	/// port-building step, which is not this one) and the profile is saved as it is there.
 	/// </summary>
 	IEnumerator C_CreateQuestGroup(QuestGroupInfo group, List<QuestInfo> prevs)
 	{
@@ -32,10 +32,8 @@ public partial class Storyline
 
 		UpdateActiveQuest();
 
-		if (!group.noCells)
-		{
-			yield return ScenesGame.instance.LoadMap();
-		}
+		yield return ScenesGame.instance.LoadMap();
+		Profile.instance.Save();
 	}
 
 	static bool FollowsAny(QuestInfo quest, List<QuestInfo> prevs)

@@ -25,7 +25,6 @@ public class BattleAchievementTests
 		Sea.Play(DefaultAssets.startQuest);
 		Sea.SinkEnemy(); // before the tutorial is done the trackers don't listen
 		Sea.Close("QuestComplete");
-		Sea.Close("Loading");
 		World.RunUntil(() => Get("QuestUnlock").isCompleted);
 		Assert.False(Get("Commander").isCompleted);
 		string unlocked = TextGame.AchievmentUnlocked(Get("QuestUnlock"));

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -7,24 +8,19 @@ public class QuestStorylineTests
 		Scenes.instance.state == Scenes.SceneState.Ready && Scenes.instance.currentScene.name == name && Scenes.instance.args == args;
 
 	[Fact]
-	public void TheFirstBattleIsWonThenTheTutorialStartsByItself()
+	public void TheFirstBattleIsWonThenTheMapLoadsAndTheTutorialStartsThere()
 	{
 		QuestFlow.Boot();
 		QuestInfo start = DefaultAssets.startQuest, tutorial = QuestFlow.Get("Tutorial");
 		Assert.Same(start, Storyline.instance.activeQuest);
+		string tutorialPlayed = null;
+		Action<QuestInfo> onPlay = q => tutorialPlayed = q == tutorial ? Scenes.instance.currentScene.name + " " + Scenes.instance.state : tutorialPlayed;
+		Messenger.AddListener(QuestInfo.EventType.QuestPlay, onPlay);
+		try { StartTests.WinTheFirstBattle(); } // stats, complete window, loading frame, map
+		finally { Messenger.RemoveListener(QuestInfo.EventType.QuestPlay, onPlay); }
 
-		Storyline.instance.StartPlayQuest(start);
-		World.RunUntil(() => InScene("Battle", start));
+		Assert.Equal("Map Ready", tutorialPlayed); // auto-started once the map was up
 		Assert.Single(Profile.instance.ships); // the first quest's own ship
-
-		Messenger.Invoke(QuestInfo.EventType.QuestWin, start); // the battle's end
-		QuestFlow.Close("QuestComplete");
-		Assert.True(QuestFlow.Shown("BattleStats"));
-		Assert.Equal(QuestState.Completed, start.state);
-		Assert.Same(tutorial, Storyline.instance.activeQuest);
-		QuestFlow.Close("Loading");
-
-		World.RunUntil(() => tutorial.state == QuestState.Completed);
 	}
 
 	[Fact]

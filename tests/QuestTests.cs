@@ -34,12 +34,11 @@ static class QuestFlow
 		UI.instance.GetCurrentFrame(Assets.GetItem<UIFrameInfo>(frame).layer).SendMessage("Hide");
 	}
 
-	/// <summary>Plays a quest that wins at once and closes its complete window and the loading screen.</summary>
+	/// <summary>Plays a quest that wins at once and closes its complete window.</summary>
 	public static void Win(QuestInfo quest, string window = "QuestComplete")
 	{
 		Storyline.instance.StartPlayQuest(quest);
 		Close(window);
-		Close("Loading");
 	}
 }
 

@@ -17,26 +17,39 @@ public class StartTests
 		UI.instance.GetCurrentFrame(null).SendMessage("Hide"); // the frame's close button
 	}
 
+	/// <summary>
+	/// The player plays the auto-start quest from its start frame, sinks the enemy, closes the
+	/// complete window and waits, with no hand on the loading frame, until the map is up after the
+	/// tutorial that starts by itself.
+	/// </summary>
+	internal static void WinTheFirstBattle()
+	{
+		World.RunUntil(() => UI.instance.GetCurrentFrame(null)?.name == "QuestStart");
+		UI.instance.GetCurrentFrame(null).SendMessage("Play");
+		World.RunUntil(() => SceneIs("Battle"));
+		Sea.SinkEnemy();
+		CloseFrame("QuestComplete");
+		World.RunUntil(() => SceneIs("Map") && Sea.Quest("Tutorial").state == QuestState.Completed
+			&& !UI.instance.ContainInStack(Assets.GetItem<UIFrameInfo>("Loading")));
+	}
+
 	[Fact]
-	public void BootShowsAutoStartQuestThenRestoresSavedSceneStack()
+	public void BootShowsAutoStartQuestThenContinuesWhereTheGameWasQuit()
 	{
 		World.Boot();
-		CloseFrame("QuestStart");
-		Assert.Same(DefaultAssets.startQuest, Storyline.instance.activeQuest);
+		WinTheFirstBattle();
+		PlayerLoop.Quit();
+		StartProfileTests.Restart(); // the same saved data
 		World.RunUntil(() => SceneIs("Map"));
+		Assert.Equal(QuestState.Completed, DefaultAssets.startQuest.state);
+		Assert.Single(Profile.instance.ships); // the first quest's ship, saved on the map
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIQuestStartView>()); // no auto-start quest is left
 
 		ScenesGame.instance.LoadPort(null, null);
 		World.RunUntil(() => SceneIs("Port"));
-		Profile.instance.Save();
-		ScenesGame.instance.LoadMap();
-		World.RunUntil(() => SceneIs("Map"));
-
-		Profile.instance.Continue();
-		CloseFrame("QuestStart");
+		PlayerLoop.Quit(); // a port keeps its place in the saved scene stack
+		StartProfileTests.Restart();
 		World.RunUntil(() => SceneIs("Port"));
-		Scenes.instance.ClearStack();
-		Profile.instance.Save();
-		Assert.Empty(RegistryGame.LoadProfileData()["profile"]["sceneStack"].children);
 	}
 
 	[Fact]
