@@ -140,6 +140,23 @@ public class SocialServerTests : IDisposable
 	}
 
 	[Fact]
+	public void AnotherDevicesProfileOfTheFacebookAccountIsOffered()
+	{
+		SystemInfo.deviceUniqueIdentifier = null; // each data folder is a device
+		string fb = NewId("fb");
+		World.Boot(RuntimePlatform.Android);
+		World.RunUntil(() => GameServerManager.instance.isInitialized);
+		SocialTests.LoginFacebook(fb);
+		World.RunUntil(() => S.FindProfile(null, fb) != null);
+
+		GameServer.Initialize();
+		World.Boot(RuntimePlatform.Android);
+		World.RunUntil(() => GameServerManager.instance.isInitialized);
+		SocialTests.LoginFacebook(fb);
+		World.RunUntil(() => UI.instance.IsShowed(Resources.Load<UIFrameInfo>("DB/Social/SelectProfileFrame")));
+	}
+
+	[Fact]
 	public void OnlineProfileOfTheFacebookAccountIsImportedOnTheNextStart()
 	{
 		string fb = NewId("fb");
