@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vellatix;
 
 /// <summary>
 /// How an asset is shown: its prefab, graphics, icon, sprite, title and description, each kept
@@ -51,6 +52,6 @@ public static class AssetUtils
 
 	public static string GetDescription(this Asset asset)
 	{
-		return asset.GetString("description");
+		return asset.GetString("description").Localize();
 	}
 }

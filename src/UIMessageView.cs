@@ -19,8 +19,16 @@ public class UIMessageView : MonoBehaviour
 	void OnParams(object[] args)
 	{
 		_args = args;
-		_text.text = args.Length > 0 ? args[0] as string : null;
-		_header.text = args.Length > 1 ? args[1] as string : null;
+		Refresh();
+	}
+
+	/// <summary>
+	/// Shows the text and header of the last parameters (UIGame sends it when it reuses the frame).
+	/// </summary>
+	void Refresh()
+	{
+		_text.text = _args.Length > 0 ? _args[0] as string : null;
+		_header.text = _args.Length > 1 ? _args[1] as string : null;
 	}
 
 	void Accept()

@@ -13,7 +13,7 @@ public class BattleAchievementTests
 		Sea.Boot();
 		Sea.Quest("_Start").Play(); // its ship
 		Sea.Quest("_Start").Complete();
-		Sea.Quest("Tutorial").Complete();
+		Sea.Quest("Quest_MQ_Tutorial_1").Complete();
 		World.RunUntil(() => Get("QuestUnlock").isCompleted); // the tutorial's own achievement
 	}
 

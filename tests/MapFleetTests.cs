@@ -43,6 +43,7 @@ public class MapFleetTests
 		// Picking a good shows its description instead of the capacity; picking it again hides it.
 		Good(frame, "Rum").SendMessage("Select");
 		Assert.True(Active(frame, "Description") && !Active(frame, "Capacity"));
+		Assert.Equal("Sailors pay well for it in every port", frame.transform.Find("Description").GetComponent<UILabel>().text);
 		Good(frame, "Rum").SendMessage("Select");
 		Assert.True(!Active(frame, "Description") && Active(frame, "Capacity"));
 

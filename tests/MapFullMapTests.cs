@@ -27,14 +27,14 @@ public class MapFullMapTests
 		// 3000 × 0.5 wide over 16 columns and 12 rows: a column is 93.75, a row 125.
 		Transform cells = Cells(frame);
 		Assert.Equal(new Vector3(93.75f * 5, 125f * 4, 0), cells.GetChild(0).localPosition); // the ship
-		Assert.Equal(new Vector3(93.75f * 3, 125f * 3, 0), Marker(frame, "port_red").localPosition);
-		Assert.Equal(new Vector3(93.75f * 12, 125f * 9, 0), Marker(frame, "port_blue").localPosition);
-		Assert.Equal(new Vector3(93.75f * 8, 125f * 5, 0), Marker(frame, "cell_island").localPosition);
-		Assert.Equal(5, cells.childCount); // ship, quest marker, two ports, the island's quest; not the wreck
+		Assert.Equal(new Vector3(93.75f * 3, 125f * 3, 0), Marker(frame, "Red Port").localPosition);
+		Assert.Equal(new Vector3(93.75f * 12, 125f * 9, 0), Marker(frame, "Blue Port").localPosition);
+		Assert.Equal(new Vector3(93.75f * 8, 125f * 5, 0), Marker(frame, "Island").localPosition);
+		Assert.Equal(6, cells.childCount); // ship, quest marker, two ports, the island and the fork; not the wreck
 
 		frame.SendMessage("ZoomIn");
-		Assert.Equal(new Vector3(1650f / 16 * 3, 1650f / 12 * 3, 0), Marker(frame, "port_red").localPosition);
-		Assert.Equal(new Vector3(0.55f, 0.55f, 1), Marker(frame, "port_red").localScale);
+		Assert.Equal(new Vector3(1650f / 16 * 3, 1650f / 12 * 3, 0), Marker(frame, "Red Port").localPosition);
+		Assert.Equal(new Vector3(0.55f, 0.55f, 1), Marker(frame, "Red Port").localScale);
 		Assert.Equal(new Vector3(1650f / 16 * 5, 1650f / 12 * 4, 0), cells.GetChild(0).localPosition);
 	}
 

@@ -27,7 +27,7 @@ public class NetFinderTests
 		PhotonCloud.CreateRoomAsOtherPlayer("Sea", "b", 4, Rid(2));
 		PhotonCloud.CreateRoomAsOtherPlayer("Duel", "rival", 2, Rid(1), null, true, true, PlayerData("Rival"));
 		var duelItem = Item<UIListItemBattleRoomInfo>("BattleRoomItem", Room("Duel"));
-		Assert.Equal("10", Text(duelItem, "Price"));
+		Assert.Equal(("10", "One on one at sea"), (Text(duelItem, "Price"), Text(duelItem, "Description")));
 		World.RunUntil(() => Child(duelItem, "HasRooms").activeSelf);
 
 		bool? found = null;

@@ -10,7 +10,7 @@ public class QuestStorylineTests
 	public void TheFirstBattleIsWonThenTheTutorialStartsByItself()
 	{
 		QuestFlow.Boot();
-		QuestInfo start = DefaultAssets.startQuest, tutorial = QuestFlow.Get("Tutorial");
+		QuestInfo start = DefaultAssets.startQuest, tutorial = QuestFlow.Get("Quest_MQ_Tutorial_1");
 		Assert.Same(start, Storyline.instance.activeQuest);
 
 		Storyline.instance.StartPlayQuest(start);

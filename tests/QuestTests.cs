@@ -78,7 +78,7 @@ public class QuestTests
 		QuestFlow.Get("Fork").Complete();
 		Assert.True(left.canPlay && right.canPlay);
 		Assert.False(join.canPlay);
-		Assert.Null(cell.GetItem());
+		Assert.NotNull(cell.GetItem()); // Right waits at the cove
 
 		(takeLeft ? left : right).Complete();
 
@@ -87,6 +87,29 @@ public class QuestTests
 		Assert.Equal(QuestState.Active, join.state);
 		Assert.Equal(!takeLeft, cove.canPlay); // Cove follows Right only
 		Assert.Equal(takeLeft ? null : Assets.GetItem<CellItemInfo>("IslandItem"), cell.GetItem());
+	}
+
+	[Fact]
+	public void SideQuestsAreSailedToAndPlayedFromTheMap()
+	{
+		World.Boot();
+		StartTests.CloseFrame("QuestStart"); // on to the map
+		World.RunUntil(() => !Scenes.instance.sceneLoading && QuestFlow.Shown("MapMain"));
+		Map map = Map.instance;
+		QuestInfo fork = QuestFlow.Get("Fork"), right = QuestFlow.Get("Right");
+		foreach ((QuestInfo quest, int col, int row) in new[] { (fork, 6, 2), (right, 3, 1) })
+		{
+			MapTestWorld.Tap(map, col, row);
+			World.RunUntil(() => QuestFlow.Shown("QuestStart"));
+			Assert.Equal(map.mapInfo.ToIndex(col, row), map.playerShip.mapIndex);
+			UI.instance.GetCurrentFrame(null).SendMessage("Play");
+			QuestFlow.Close(quest == fork ? "QuestComplete" : "CompleteGroup");
+			QuestFlow.Close("Loading");
+			Assert.Equal(QuestState.Completed, quest.state);
+			World.RunUntil(() => QuestFlow.Shown("MapMain"));
+		}
+		Assert.Same(QuestFlow.Get("Join"), Assert.Single(QuestInfo.GetActiveQuests(fork.cell, false))); // back at the fork
+		Assert.Same(QuestFlow.Get("Cove"), Assert.Single(QuestInfo.GetActiveQuests(right.cell, false)));
 	}
 
 	[Fact]

@@ -58,10 +58,10 @@ public class SocialServerTests : IDisposable
 	public void ProfileStringsRoundTripAndOnlyKnownAppVersionsAreRead()
 	{
 		World.Boot();
-		var hash = Hash.FromString("{\"identities\":[\"d\",\"f\",null,null],\"data\":{\"appVersion\":1,\"ships\":\"Brig|2;Frigate|4\",\"skills\":\"CritRate|2;Nope|1\",\"abilities\":\"Tornado|True\",\"cargo\":\"Rum|3;Spices|0\",\"quests\":\"StartGroup:Tutorial\"}}");
+		var hash = Hash.FromString("{\"identities\":[\"d\",\"f\",null,null],\"data\":{\"appVersion\":1,\"ships\":\"Brig|2;Frigate|4\",\"skills\":\"CritRate|2;Nope|1\",\"abilities\":\"Tornado|True\",\"cargo\":\"Rum|3;Spices|0\",\"quests\":\"StartGroup:Quest_MQ_Tutorial_1\"}}");
 		var p = new LocalServerProfile(hash);
 		Assert.Equal("CritRate", p.serverSkills.Single().skill.name);
-		Assert.Equal("Tutorial", LocalServerProfile.QuestLineFromString(p.quests)["StartGroup"]);
+		Assert.Equal("Quest_MQ_Tutorial_1", LocalServerProfile.QuestLineFromString(p.quests)["StartGroup"]);
 		var encoded = new Hash();
 		p.Encode(encoded);
 		Hash data = encoded.GetChild("data");
@@ -144,7 +144,9 @@ public class SocialServerTests : IDisposable
 	public void OnlineProfileOfTheFacebookAccountIsImportedOnTheNextStart()
 	{
 		string fb = NewId("fb");
-		AddProfile("Synced", 4, Data(1, "Frigate|3", 777), NewId("other-device"), fb);
+		JsonObject data = Data(1, "Frigate|3", 777);
+		data["quests"] = "Side:Fork"; // any quest line marks the tutorial done
+		AddProfile("Synced", 4, data, NewId("other-device"), fb);
 		Boot(NewId("social"));
 		GameServer.facebookId = fb;
 		bool done = false;
@@ -154,6 +156,7 @@ public class SocialServerTests : IDisposable
 		World.RunUntil(() => Profile.instance.money == 777);
 		Assert.Equal(9, Profile.instance.specRes);
 		Assert.Contains(Profile.instance.ships, s => s.GetAsset<ShipInfo>().name == "Frigate");
+		Assert.Equal(QuestState.Completed, QuestFlow.Get("Quest_MQ_Tutorial_1").state);
 	}
 
 	[Fact]

@@ -26,13 +26,14 @@ public class SocialTests : IDisposable
 	internal static GoogleSocial Google() { return Social<GoogleSocial>(SocialController.GetGooglePlayPlatform()); }
 	static List<PluginRequest> Requests(string plugin, string method) { return PluginStandIn.Requests(plugin, method); }
 
-	/// <summary>A new Facebook test player on the Graph and the sign-in stand-ins, logged in.</summary>
+	/// <summary>A new Facebook test player on the Graph and the sign-in stand-ins, logged in from the testing module's row.</summary>
 	internal static FacebookSocialMobile LoginFacebook(string id)
 	{
 		GameHost.server.SetGraphPlayer(id, "Ann " + id);
 		PluginStandIn.facebookUserId = id;
 		FacebookSocialMobile fb = Facebook();
-		fb.Login();
+		World.RunUntil(() => GUI.frameButtons.Contains("Facebook login"));
+		GUI.SimulateClick("Facebook login");
 		World.RunUntil(() => fb.playerId == id);
 		return fb;
 	}
@@ -122,11 +123,19 @@ public class SocialTests : IDisposable
 		PluginStandIn.googleFriendIds.Add(id + "-friend");
 		GoogleSocial google = Google();
 		GameObject waiting = PlayerLoop.objects.First(o => o.name == "Waiting");
+		Assert.False(waiting.activeSelf); // off until the game shows it
+		Assets.GetItem<QuestInfo>("Quest_MQ_Tutorial_1").Complete(); // its achievement is unlocked while signed out
+		World.RunUntil(() => Assets.GetItem<AAchievment>("QuestUnlock").isCompleted);
 		google.Login();
 		Assert.True(waiting.activeSelf);
 		World.RunUntil(() => google.isLoggedIn);
 		World.RunUntil(() => !waiting.activeSelf);
 		Assert.True(RegistryGame.LoadSocialData()["Google"]["loggedIn"].boolean);
+		// The achievements meet the service's by their keys, both ways.
+		PlayGameServices.SetAchievement("CgkIbuilder", 100f);
+		SocialPlatforms.SyncAchievments();
+		Assert.True(Assets.GetItem<AAchievment>("Builder").isCompleted);
+		Assert.Equal("CgkIquestunlock", Requests("PlayGameServices", "unlockAchievement").Single().args[0]);
 		World.RunUntil(() => GameHost.server.FindProfile(null, null, null, id) != null);
 		World.RunUntil(() => SocialController.instance.myAvatar != null);
 
@@ -159,7 +168,7 @@ public class SocialTests : IDisposable
 		Action resume = () => { PlayerLoop.Pause(true); PlayerLoop.Pause(false); PlayerLoop.RunFrames(3); };
 		resume();
 		Assert.Equal(0, prompts());
-		Assets.GetItem<QuestInfo>("Tutorial").state = QuestState.Completed;
+		Assets.GetItem<QuestInfo>("Quest_MQ_Tutorial_1").state = QuestState.Completed;
 		resume();
 		resume();
 		resume();
@@ -188,6 +197,7 @@ public class SocialTests : IDisposable
 		SharingBase share = manager.GetSharing(Assets.GetItem<SharingInfo>("Facebook"));
 		var hash = new Hash();
 		hash.Set("score", 120);
+		hash.Set("ship", "Brig");
 		hash.Set("to", "friend-1");
 		Assert.True(share.CanShare(hash));
 		GameHost.server.SetGraphPlayer(PluginStandIn.facebookUserId, "Ann");
@@ -197,10 +207,11 @@ public class SocialTests : IDisposable
 		var args = (Dictionary<string, string>)dialog.args[1];
 		Assert.Equal("feed", dialog.args[0]);
 		Assert.Equal("friend-1", args["to"]);
+		Assert.Equal(("Victory at sea", "I scored 120 on my Brig. Can you beat that?"), (args["name"], args["description"]));
 		Assert.False(manager.GetSharing(Assets.GetItem<SharingInfo>("Kamcord")).CanShare(hash));
 
 		var item = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Sharing/UISharingItem")).GetComponent<UISharingItem>();
 		item.SetItem(null, Assets.GetItem<SharingInfo>("Facebook"));
-		Assert.Equal("share_reward", item.GetComponentInChildren<UILabel>().text);
+		Assert.Equal("Share and get 5 pearls", item.GetComponentInChildren<UILabel>().text);
 	}
 }

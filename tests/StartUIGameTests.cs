@@ -26,7 +26,13 @@ public class StartUIGameTests
 
 		Assert.NotNull(G.ShowMessage("Ahoy"));
 		Assert.Equal("Message", Top("Messages"));
-		Assert.Null(G.ShowMessage("Ahoy again")); // reuses the shown one
+		var errors = new List<string>();
+		System.Action<string, string, LogType> onError = (m, s, t) => { if (t == LogType.Error) errors.Add(m); };
+		Debug.onLog += onError;
+		Assert.Null(G.ShowMessage("Ahoy again")); // reuses the shown one, refreshed with the new text
+		Debug.onLog -= onError;
+		Assert.Empty(errors);
+		Assert.Equal("Ahoy again", Label("Message/Text"));
 		Assert.Single(Object.FindObjectsOfType<UIFrame>(), f => f.name == "Message");
 		UI.instance.GetCurrentFrame(Assets.GetItem<UILayerInfo>("Messages")).SendMessage("Hide");
 		PlayerLoop.RunFrames(10);
@@ -42,9 +48,9 @@ public class StartUIGameTests
 		Assert.Equal("QuestStart", Top());
 		G.ShowStartQuestDialog(DefaultAssets.startQuest);
 		Assert.Equal("QuestDialog", Top());
-		G.ShowCompleteQuest(Assets.GetItem<QuestInfo>("Tutorial"));
+		G.ShowCompleteQuest(Assets.GetItem<QuestInfo>("Quest_MQ_Tutorial_1"));
 		Assert.Equal("QuestComplete", Top());
-		G.ShowStartQuest(Assets.GetItem<QuestInfo>("Tutorial"));
+		G.ShowStartQuest(Assets.GetItem<QuestInfo>("Quest_MQ_Tutorial_1"));
 		Assert.Equal("QuestStartSimple", Top());
 	}
 

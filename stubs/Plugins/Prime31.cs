@@ -347,10 +347,19 @@ public static class PlayGameServices
 	private const string PlaceholderPng =
 		"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
 
+	// The game's achievements as set up on the Play Games console: the Google keys of DB/Achievements.
+	private static readonly string[] ConsoleAchievements =
+	{
+		"CgkIbloodharry", "CgkIbuilder", "CgkIcollector", "CgkIcommander", "CgkIcoolfighter", "CgkIdryvictory",
+		"CgkIexplorer", "CgkIinvincible", "CgkIleader", "CgkIlucky", "CgkIpiratelegend", "CgkIquestunlock",
+		"CgkIspecialforces", "CgkIthunderbolt", "CgkItradegod", "CgkIwindcatcher"
+	};
+
 	internal static void ResetState()
 	{
 		_signedIn = false;
 		_achievements.Clear();
+		foreach (var id in ConsoleAchievements) GetAchievement(id);
 		_events.Clear();
 		_bestScores.Clear();
 	}
