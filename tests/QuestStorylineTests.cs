@@ -11,7 +11,7 @@ public class QuestStorylineTests
 	public void TheFirstBattleIsWonThenTheMapLoadsAndTheTutorialStartsThere()
 	{
 		QuestFlow.Boot();
-		QuestInfo start = DefaultAssets.startQuest, tutorial = QuestFlow.Get("Tutorial");
+		QuestInfo start = DefaultAssets.startQuest, tutorial = QuestFlow.Get("Quest_MQ_Tutorial_1");
 		Assert.Same(start, Storyline.instance.activeQuest);
 		string tutorialPlayed = null;
 		Action<QuestInfo> onPlay = q => tutorialPlayed = q == tutorial ? Scenes.instance.currentScene.name + " " + Scenes.instance.state : tutorialPlayed;
