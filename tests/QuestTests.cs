@@ -103,9 +103,10 @@ public class QuestTests
 			Assert.Equal(map.mapInfo.ToIndex(col, row), map.playerShip.mapIndex);
 			UI.instance.GetCurrentFrame(null).SendMessage("Play");
 			QuestFlow.Close(quest == fork ? "QuestComplete" : "CompleteGroup");
-			QuestFlow.Close("Loading");
 			Assert.Equal(QuestState.Completed, quest.state);
-			World.RunUntil(() => QuestFlow.Shown("MapMain"));
+			Map won = map; // a won quest loads the map again
+			World.RunUntil(() => Map.instance != won && !Scenes.instance.sceneLoading && QuestFlow.Shown("MapMain"));
+			map = Map.instance;
 		}
 		Assert.Same(QuestFlow.Get("Join"), Assert.Single(QuestInfo.GetActiveQuests(fork.cell, false))); // back at the fork
 		Assert.Same(QuestFlow.Get("Cove"), Assert.Single(QuestInfo.GetActiveQuests(right.cell, false)));

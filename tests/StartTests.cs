@@ -29,7 +29,7 @@ public class StartTests
 		World.RunUntil(() => SceneIs("Battle"));
 		Sea.SinkEnemy();
 		CloseFrame("QuestComplete");
-		World.RunUntil(() => SceneIs("Map") && Sea.Quest("Tutorial").state == QuestState.Completed
+		World.RunUntil(() => SceneIs("Map") && Sea.Quest("Quest_MQ_Tutorial_1").state == QuestState.Completed
 			&& !UI.instance.ContainInStack(Assets.GetItem<UIFrameInfo>("Loading")));
 	}
 
