@@ -81,9 +81,18 @@ public class SocialTests : IDisposable
 		lock (GameHost.server.syncRoot) Assert.Equal(42, GameHost.server.graphScores[id]);
 		fb.InviteFriends();
 		Assert.Equal("apprequests", Requests("FacebookAndroid", "showDialog").Last().args[0]);
+
+		// The session stays on the device: the next start is logged in without asking, until logout.
+		StartProfileTests.Restart(RuntimePlatform.Android);
+		fb = Facebook();
+		World.RunUntil(() => fb.playerId == id);
+		Assert.Empty(Requests("FacebookAndroid", "loginWithReadPermissions"));
 		fb.Logout();
 		Assert.False(fb.isLoggedIn);
 		Assert.Null(fb.playerId);
+		StartProfileTests.Restart(RuntimePlatform.Android);
+		World.RunUntil(() => Facebook().isInitialized);
+		Assert.False(Facebook().isLoggedIn);
 	}
 
 	static bool Reauthorized(FacebookSocialMobile fb)

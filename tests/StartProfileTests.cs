@@ -13,12 +13,12 @@ public class StartProfileTests
 	static ShipInfo Ship(string name) => Assets.GetItem<ShipInfo>(name);
 
 	/// <summary>The same device started again: its saved data read afresh.</summary>
-	internal static void Restart()
+	internal static void Restart(RuntimePlatform platform = RuntimePlatform.WindowsEditor)
 	{
 		string path = Application.persistentDataPath;
 		foreach (FieldInfo f in typeof(RegistryGame).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			if (f.FieldType == typeof(Node)) f.SetValue(null, null);
-		GameHost.Boot(RuntimePlatform.WindowsEditor, path);
+		GameHost.Boot(platform, path);
 	}
 
 	[Fact]
