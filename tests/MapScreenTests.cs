@@ -138,7 +138,7 @@ public class MapScreenTests
 	}
 
 	[Fact]
-	public void NoBattleLeftAndDiscardGoesBackToLastPort()
+	public void NoBattleLeftAndDiscardGoesBackToLastPortWhichRefills()
 	{
 		Map map = MapTestWorld.Boot();
 		PortCellInfo blue = Assets.GetItem<PortCellInfo>("PortBlue");
@@ -152,6 +152,14 @@ public class MapScreenTests
 		Assert.Equal(map.mapInfo.ToIndex(blue.col, blue.row), map.mapInfo.GetPlayerIndex());
 		World.RunUntil(() => Scenes.instance.currentScene.name == "Port" && !Scenes.instance.sceneLoading);
 		Assert.Same(blue, Scenes.instance.args);
+
+		// The port refills what the frame did not, and the way out sails again.
+		GameObject.Find("Hud/Refill").SendMessage("OnClick");
+		Assert.Equal(Profile.instance.maxBattleRes, Profile.instance.battleRes);
+		GameObject.Find("Hud/Sea").SendMessage("OnClick");
+		World.RunUntil(() => Scenes.instance.currentScene.name == "Map" && !Scenes.instance.sceneLoading && Map.instance != null);
+		MapTestWorld.Tap(Map.instance, 8, 4);
+		Assert.True(Map.instance.playerShip.isMoving);
 	}
 
 	[Fact]

@@ -52,6 +52,51 @@ public class StartTests
 		World.RunUntil(() => SceneIs("Port"));
 	}
 
+	/// <summary>
+	/// After the first win the player sails into Blue Port, refills from its stock for money (the
+	/// store opens when short) and goes back to sea on the port's cell; the lowered stock is saved.
+	/// </summary>
+	[Fact]
+	public void PortRefillsFromItsStockForMoneyAndLeadsBackToSea()
+	{
+		World.Boot();
+		WinTheFirstBattle();
+		Map map = Map.instance;
+		PortCellInfo blue = Assets.GetItem<PortCellInfo>("PortBlue");
+		int portIndex = map.mapInfo.ToIndex(blue.col, blue.row);
+		MapTestWorld.Tap(map, blue.col, blue.row);
+		World.RunUntil(() => SceneIs("Port"));
+		Profile p = Profile.instance;
+		int money = p.money, used = p.maxTravelRes - p.travelRes;
+		Assert.True(used > 0);
+		GameObject.Find("Hud/Refill").SendMessage("OnClick");
+		Assert.Equal((money - 20, p.maxTravelRes, p.maxBattleRes), (p.money, p.travelRes, p.battleRes));
+		Assert.Equal(50 - used, blue.travelResValue.count);
+		GameObject.Find("Hud/Refill").SendMessage("OnClick");
+		Assert.Equal(money - 20, p.money); // nothing left to take costs nothing
+
+		p.money = 19;
+		p.specRes = 100; // paid in money only
+		p.travelRes = 0;
+		GameObject.Find("Hud/Refill").SendMessage("OnClick");
+		Assert.Equal((19, 0), (p.money, p.travelRes));
+		CloseFrame("Purchases");
+		p.travelRes = p.maxTravelRes;
+
+		GameObject.Find("Hud/Sea").SendMessage("OnClick");
+		World.RunUntil(() => SceneIs("Map") && Map.instance != null);
+		PlayerLoop.RunFrames(30);
+		Assert.True(SceneIs("Map")); // arriving does not enter the port
+		Assert.Equal(portIndex, Map.instance.playerShip.mapIndex);
+		MapTestWorld.Tap(Map.instance, blue.col - 1, blue.row);
+		World.RunUntil(() => Map.instance.playerShip.mapIndex != portIndex);
+
+		PlayerLoop.Quit();
+		StartProfileTests.Restart();
+		World.RunUntil(() => SceneIs("Map"));
+		Assert.Equal(50 - used, blue.travelResValue.count);
+	}
+
 	[Fact]
 	public void RuntimeRunsQueuedJobsOneAtATimeAndWaits()
 	{

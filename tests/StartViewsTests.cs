@@ -36,21 +36,10 @@ public class StartViewsTests
 	}
 
 	[Fact]
-	public void BuyButtonOpensStoreWhenShortAndTogglesFollowSettings()
+	public void RefillShowsItsPriceAndTogglesFollowSettings()
 	{
 		BootToPort();
 		Assert.Equal("20", Label("Hud/Refill/Price"));
-		Profile.instance.specRes = 5;
-		GameObject.Find("Hud/Refill").SendMessage("OnClick");
-		Assert.Equal("Purchases", UI.instance.currentFrameInfo.name);
-		int refills = 0;
-		UI.instance.GetCurrentFrame(null).SendMessage("Hide");
-		Profile.instance.specRes = 25;
-		var button = GameObject.Find("Hud/Refill").GetComponent<UIBuyButtonView>();
-		button.reciever = new GameObject("Receiver");
-		button.reciever.AddComponent<RefillCounter>().hit = () => refills++;
-		button.SendMessage("OnClick");
-		Assert.Equal(1, refills);
 
 		bool music = Music.Enabled;
 		GameObject.Find("Hud/Music").SendMessage("ChangeEnable");
@@ -60,12 +49,6 @@ public class StartViewsTests
 		GameObject.Find("Hud/Tilt").SendMessage("ChangeEnable");
 		Assert.Equal((!tilt, !tilt), (InputSettings.accelEnabled, Shown("Hud/Tilt/On")));
 		GameObject.Find("Hud/Tilt").SendMessage("ChangeEnable");
-	}
-
-	public class RefillCounter : MonoBehaviour
-	{
-		public System.Action hit;
-		void Refill() => hit();
 	}
 
 	[Fact]
