@@ -44,10 +44,8 @@ public class MapFullMapTests
 		MapTestWorld.Boot();
 		GameObject frame = OpenFullMap();
 		Transform texture = frame.transform.Find("Clip/Texture");
-		frame.SendMessage("ZoomOut");
-		Assert.Equal(1350f, texture.localScale.x, 2);
-		frame.SendMessage("ZoomOut"); // 1215 would be narrower than the 1280 wide screen
-		Assert.Equal(1350f, texture.localScale.x, 2);
+		frame.SendMessage("ZoomOut"); // 1350 would be narrower than the screen, 1280 / 720 × 768 = 1365 UI units wide
+		Assert.Equal(1500f, texture.localScale.x, 2);
 		for (int i = 0; i < 10; i++) frame.SendMessage("ZoomIn");
 		Assert.Equal(3000f, texture.localScale.x, 2);
 
@@ -76,8 +74,8 @@ public class MapFullMapTests
 		Assert.Equal(ship.position, line.position);
 		Vector3 v = marker.position - ship.position;
 		Assert.Equal(Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg, line.eulerAngles.z, 2);
-		// The UI root scales pixels to 2 / 720 world units; the line's own 768 high UI makes it 768 / 720 long.
-		Assert.Equal((marker.localPosition - ship.localPosition).magnitude * 768 / 720, line.localScale.x, 1);
+		// The UI root is 768 high, as the line's length reckons.
+		Assert.Equal((marker.localPosition - ship.localPosition).magnitude, line.localScale.x, 1);
 
 		// Without an active quest the marker goes.
 		Storyline.instance.activeQuest = null;
