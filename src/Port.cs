@@ -20,10 +20,13 @@ public class Port : MonoBehaviour
 	private PortCellInfo _portCellInfo;
 
 	/// <summary>
-	/// Paid in money; the Refill button shows the same price and checks the money first.
+	/// Paid in money; the Refill button is given this price and checks the money first.
 	/// </summary>
 	[SerializeField]
 	private int _refillPrice = 20;
+
+	[SerializeField]
+	private UIBuyButtonView _refillButton;
 
 	public static Port instance { get { return _instance; } }
 
@@ -39,6 +42,7 @@ public class Port : MonoBehaviour
 		{
 			_portCellInfo = _mapInfo.GetCellInfo(_mapInfo.GetPlayerIndex()) as PortCellInfo;
 		}
+		_refillButton.SetPrice(_refillPrice);
 	}
 
 	private void Start()
