@@ -35,7 +35,7 @@ public class Map : MonoBehaviour
 	[SerializeField]
 	private MapCamera _mapCamera;
 	/// <summary>
-	/// The map screen (UIMapMain's frame), shown once the map has started.
+	/// The map screen (UIMapMain's frame), shown once the map has started and closed with the map.
 	/// </summary>
 	[SerializeField]
 	private UIFrameInfo _mainFrame;
@@ -96,6 +96,11 @@ public class Map : MonoBehaviour
 		if (_instance == this)
 		{
 			_instance = null;
+		}
+		// The map's screen leaves with the map, which shows it again when it starts.
+		if (_mainFrame != null && UI.instance != null && UI.instance.IsShowed(_mainFrame))
+		{
+			UI.instance.Hide(UI.instance.GetCurrentFrame(_mainFrame.layer), true);
 		}
 	}
 

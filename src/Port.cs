@@ -59,15 +59,15 @@ public class Port : MonoBehaviour
 	/// <summary>
 	/// Tops travel and battle up to their maximum from the port's stock, which goes down by what
 	/// is taken (the player short of 5 travel with 3 in stock gets 3, and the stock 0). Nothing to
-	/// take costs nothing.
+	/// take costs nothing, and a supply at or above its maximum is left as it is.
 	/// </summary>
 	private void Refill()
 	{
 		Profile profile = Profile.instance;
 		PortResourceValue travelStock = _portCellInfo.travelResValue;
 		PortResourceValue battleStock = _portCellInfo.battleResValue;
-		int travel = Mathf.Min(profile.maxTravelRes - profile.travelRes, travelStock.count);
-		int battle = Mathf.Min(profile.maxBattleRes - profile.battleRes, battleStock.count);
+		int travel = Mathf.Max(0, Mathf.Min(profile.maxTravelRes - profile.travelRes, travelStock.count));
+		int battle = Mathf.Max(0, Mathf.Min(profile.maxBattleRes - profile.battleRes, battleStock.count));
 		if (travel <= 0 && battle <= 0)
 		{
 			Debug.Log("Nothing to refill in " + _portCellInfo.name);

@@ -66,6 +66,7 @@ public class StartTests
 		int portIndex = map.mapInfo.ToIndex(blue.col, blue.row);
 		MapTestWorld.Tap(map, blue.col, blue.row);
 		World.RunUntil(() => SceneIs("Port"));
+		Assert.Null(GameObject.Find("MapMain")); // the map's screen left with the map
 		Profile p = Profile.instance;
 		int money = p.money, used = p.maxTravelRes - p.travelRes;
 		Assert.True(used > 0);
@@ -74,6 +75,11 @@ public class StartTests
 		Assert.Equal(50 - used, blue.travelResValue.count);
 		GameObject.Find("Hud/Refill").SendMessage("OnClick");
 		Assert.Equal(money - 20, p.money); // nothing left to take costs nothing
+		p.travelRes--;
+		p.battleRes = p.maxBattleRes + 5;
+		int battleStock = blue.battleResValue.count;
+		GameObject.Find("Hud/Refill").SendMessage("OnClick");
+		Assert.Equal((money - 40, p.maxTravelRes, p.maxBattleRes + 5, battleStock), (p.money, p.travelRes, p.battleRes, blue.battleResValue.count)); // a supply above its maximum stays
 
 		p.money = 19;
 		p.specRes = 100; // paid in money only
@@ -88,13 +94,14 @@ public class StartTests
 		PlayerLoop.RunFrames(30);
 		Assert.True(SceneIs("Map")); // arriving does not enter the port
 		Assert.Equal(portIndex, Map.instance.playerShip.mapIndex);
+		Assert.NotNull(GameObject.Find("MapMain"));
 		MapTestWorld.Tap(Map.instance, blue.col - 1, blue.row);
 		World.RunUntil(() => Map.instance.playerShip.mapIndex != portIndex);
 
 		PlayerLoop.Quit();
 		StartProfileTests.Restart();
 		World.RunUntil(() => SceneIs("Map"));
-		Assert.Equal(50 - used, blue.travelResValue.count);
+		Assert.Equal(50 - used - 1, blue.travelResValue.count);
 	}
 
 	[Fact]
