@@ -1,7 +1,7 @@
 /*
  * Completes on a battle win only if an ability was used and the battery never fired during that
  * battle. A battery Fire sets _usedRestricted and clears _canWin. An ability use sets _canWin only
- * while nothing restricted has happened, and StartTasks resets _usedRestricted.
+ * while nothing restricted has happened, and StartTasks resets both flags.
  */
 using UnityEngine;
 
@@ -29,6 +29,7 @@ public class SpecialForcesAchievment : Achievment
     private void OnStartBattle()
     {
         _usedRestricted = false;
+        _canWin = false;
     }
 
     private void OnAbilityUse(Ability a)

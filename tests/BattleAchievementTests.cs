@@ -96,6 +96,28 @@ public class BattleAchievementTests
 	}
 
 	[Fact]
+	public void AnAbilityUsedInALostBattleDoesNotCountForTheNextWin()
+	{
+		BootPastTutorial();
+		QuestInfo join = Sea.Quest("Join");
+		Sea.Play(join);
+		Sea.Use<TentacleAbility>();
+		Life life = Sea.Player.GetComponentInParent<Life>();
+		DropPoint mortar = Object.FindObjectOfType<DropPoint>();
+		for (int i = 0; i < 30 && life.isAlive; i++)
+		{
+			mortar.Drop(Resources.Load<CannonBall>("Prefabs/Battle/CannonBall"), 1000f, 10f);
+			PlayerLoop.RunSeconds(1.5f);
+		}
+		Sea.Close("QuestLose");
+		Sea.Play(join);
+		Sea.Enemy.GetComponentInParent<Life>().SendMessage("OnDamage", new Damage { power = 1000f }); // sunk with no ability
+		World.RunUntil(() => join.state == QuestState.Completed);
+		Assert.False(Get("SpecialForces").isCompleted);
+		Assert.True(Get("ThunderBolt").isCompleted);
+	}
+
+	[Fact]
 	public void AnInfiniteBattleUnlocksCoolFighterAndIsNotWonBySinking()
 	{
 		BootPastTutorial();
