@@ -2,8 +2,8 @@
  * Serialized achievement asset whose node holds progress: the completed flag, the current and
  * previous values, and custom fields. It maps each social platform to that platform's achievement
  * key. It also lazily clones a runtime Achievment prefab that does the event tracking. Setting
- * isCompleted to true destroys that runtime object, and currentValue only moves upward, keeping
- * the replaced value in previousValue.
+ * isCompleted to true destroys that runtime object, and currentValue only moves upward or back to
+ * 0, keeping the replaced value in previousValue.
  */
 using System;
 using System.Collections.Generic;
@@ -74,10 +74,10 @@ public class AAchievment : Asset
         get { return node["currentValue"].int32; }
         set
         {
-            // Only increases are stored. For example, with a current value of 3, setting 5 stores
-            // previous 3 and current 5, while setting 2 or 3 changes nothing. A lower value,
-            // including 0, is ignored.
-            if (value > currentValue)
+            // Only increases and resets to 0 are stored. For example, with a current value of 3,
+            // setting 5 stores previous 3 and current 5, setting 0 stores previous 3 and current 0,
+            // while setting 2 or 3 changes nothing.
+            if (value > currentValue || value == 0)
             {
                 previousValue = node["currentValue"].int32;
                 node["currentValue"].int32 = value;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -145,5 +146,17 @@ public class BattleAchievementTests
 		PlayerLoop.RunFrames(2);
 		Messenger.Invoke(LuckyAchievment.EventType.MiniGameWin, 400);
 		Assert.Equal((600, specRes + lucky.specialResourceReward), (lucky.currentValue, Profile.instance.specRes));
+	}
+
+	[Fact]
+	public void ABrokenStreakStartsAgainFromNothing()
+	{
+		BootPastTutorial();
+		Get("PirateLegend").currentValue = 3; // days played in a row
+		Get("PirateLegend").fields["lastDate"].dateTime = DateTime.Now.AddYears(-1); // then a year away
+		Profile.instance.Save();
+		StartProfileTests.Restart();
+		World.RunUntil(() => Get("PirateLegend").fields["lastDate"].dateTime.Year == DateTime.Now.Year);
+		Assert.Equal((0, 3), (Get("PirateLegend").currentValue, Get("PirateLegend").previousValue));
 	}
 }
