@@ -1,6 +1,6 @@
 /*
- * On Start, compares the current time with the stored lastDate and either adds one and checks, or
- * fails. Failing assigns 0 to currentValue and stores today's date.
+ * On Start, compares the current time with the stored lastDate and either adds one, checks and
+ * stores the current time, or fails. Failing assigns 0 to currentValue and stores the current time.
  */
 using System;
 using UnityEngine;
@@ -34,6 +34,7 @@ public class PirateLegendAchievment : Achievment
             if(d2.Minute - d1.Minute >= 0)
             {
                 AddProgressAndCheck(1);
+                lastDate = d1;
             }
             else
             {
@@ -44,6 +45,7 @@ public class PirateLegendAchievment : Achievment
         else if(delta > 0)
         {
             AddProgressAndCheck(1);
+            lastDate = d1;
         }
         else if(delta < 0)
         {
@@ -55,6 +57,6 @@ public class PirateLegendAchievment : Achievment
     private void Fail()
     {
         parent.currentValue = 0;
-        lastDate = DateTime.Today;
+        lastDate = DateTime.Now;
     }
 }
