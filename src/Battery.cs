@@ -328,7 +328,7 @@ public class Battery : MonoBehaviour
 				ball.critRateK = this._critRateK;
 				ball.sender = this._me;
 				ball.power = this._powerK * Rand.Range(0.75f, 1.25f);
-				ball.Reset(barrel.position + ball.velocity.normalized * Rand.Range(1f, 1.5f), Time.time, ballV + Vector3.Scale(Rand.insideUnitSphere, randomScale));
+				ball.Reset(barrel.position + ballV.normalized * Rand.Range(1f, 1.5f), Time.time, ballV + Vector3.Scale(Rand.insideUnitSphere, randomScale));
 				yield return new WaitForSeconds(0.01f);
 				j++;
 			}

@@ -22,8 +22,8 @@ public class DropPoint : MonoBehaviour
 		Projectile projectile = ballSource.Clone<Projectile>();
 		Vector3 scatter = Vector3.Scale(Random.insideUnitSphere, spreadScale);
 		Vector3 v = aimVelocity + scatter;
-		// The spawn offset follows the direction of the clone's velocity before Reset assigns v.
-		Vector3 pos = base.transform.position + projectile.velocity.normalized * Random.Range(1f, 2f);
+		// The spawn offset follows the direction of the launch velocity v that Reset assigns.
+		Vector3 pos = base.transform.position + v.normalized * Random.Range(1f, 2f);
 		projectile.rigidbody.angularVelocity = Random.onUnitSphere * 10f;
 		projectile.sender = sender;
 		projectile.power = power;
