@@ -1,6 +1,6 @@
 /*
- * Adds one for each unlocked ability. It completes when the count reaches the number of
- * non-special ability assets, which CheckValues writes into the parent's maxValue.
+ * Adds one for each unlocked non-special ability. It completes when the count reaches the number
+ * of non-special ability assets, which CheckValues writes into the parent's maxValue.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +19,10 @@ public class CollectorAchievment : Achievment
 
     private void OnUnlock(AAbility a)
     {
-        AddProgressAndCheck(1);
+        if (!a.isSpecial)
+        {
+            AddProgressAndCheck(1);
+        }
     }
 
     public override void CheckValues()
