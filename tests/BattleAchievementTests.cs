@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -96,6 +97,28 @@ public class BattleAchievementTests
 	}
 
 	[Fact]
+	public void AnAbilityUsedInALostBattleDoesNotCountForTheNextWin()
+	{
+		BootPastTutorial();
+		QuestInfo join = Sea.Quest("Join");
+		Sea.Play(join);
+		Sea.Use<TentacleAbility>();
+		Life life = Sea.Player.GetComponentInParent<Life>();
+		DropPoint mortar = Object.FindObjectOfType<DropPoint>();
+		for (int i = 0; i < 30 && life.isAlive; i++)
+		{
+			mortar.Drop(Resources.Load<CannonBall>("Prefabs/Battle/CannonBall"), 1000f, 10f);
+			PlayerLoop.RunSeconds(1.5f);
+		}
+		Sea.Close("QuestLose");
+		Sea.Play(join);
+		Sea.Enemy.GetComponentInParent<Life>().SendMessage("OnDamage", new Damage { power = 1000f }); // sunk with no ability
+		World.RunUntil(() => join.state == QuestState.Completed);
+		Assert.False(Get("SpecialForces").isCompleted);
+		Assert.True(Get("ThunderBolt").isCompleted);
+	}
+
+	[Fact]
 	public void AnInfiniteBattleUnlocksCoolFighterAndIsNotWonBySinking()
 	{
 		BootPastTutorial();
@@ -123,5 +146,17 @@ public class BattleAchievementTests
 		PlayerLoop.RunFrames(2);
 		Messenger.Invoke(LuckyAchievment.EventType.MiniGameWin, 400);
 		Assert.Equal((600, specRes + lucky.specialResourceReward), (lucky.currentValue, Profile.instance.specRes));
+	}
+
+	[Fact]
+	public void ABrokenStreakStartsAgainFromNothing()
+	{
+		BootPastTutorial();
+		Get("PirateLegend").currentValue = 3; // days played in a row
+		Get("PirateLegend").fields["lastDate"].dateTime = DateTime.Now.AddYears(-1); // then a year away
+		Profile.instance.Save();
+		StartProfileTests.Restart();
+		World.RunUntil(() => Get("PirateLegend").fields["lastDate"].dateTime.Year == DateTime.Now.Year);
+		Assert.Equal((0, 3), (Get("PirateLegend").currentValue, Get("PirateLegend").previousValue));
 	}
 }
