@@ -82,6 +82,7 @@ public class UIFullMap : MonoBehaviour {
 
     private void PlayerMove() {
         UpdatePlayerPosition();
+        UpdateLine();
     }
 
     /// <summary>
@@ -407,7 +408,7 @@ public class UIFullMap : MonoBehaviour {
     /// with the distance between the two.
     /// </summary>
     void UpdateLine() {
-        if (_activeCellTransform == null) {
+        if (_activeCellTransform == null || !_activeCellTransform.gameObject.activeSelf) {
             _line.gameObject.SetActive(false);
         }
         else {

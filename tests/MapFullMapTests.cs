@@ -77,9 +77,23 @@ public class MapFullMapTests
 		// The UI root is 768 high, as the line's length reckons.
 		Assert.Equal((marker.localPosition - ship.localPosition).magnitude, line.localScale.x, 1);
 
-		// Without an active quest the marker goes.
+		// Without an active quest the marker goes, and the line with it.
 		Storyline.instance.activeQuest = null;
 		frame = OpenFullMap();
 		Assert.False(Cells(frame).GetChild(1).gameObject.activeSelf);
+		Assert.False(frame.transform.Find("Clip/Line").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void LineFollowsTheShipSailingWhileTheMapIsShown()
+	{
+		Map map = MapTestWorld.Boot();
+		Storyline.instance.activeQuest = Assets.GetItem<QuestInfo>("IslandQuest");
+		MapTestWorld.Tap(map, 8, 4);
+		GameObject frame = OpenFullMap();
+		World.RunUntil(() => !map.playerShip.isMoving);
+		Transform ship = Cells(frame).GetChild(0), line = frame.transform.Find("Clip/Line");
+		Assert.Equal(new Vector3(93.75f * 8, 125f * 4, 0), ship.localPosition);
+		Assert.Equal(ship.position, line.position);
 	}
 }
