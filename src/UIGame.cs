@@ -2,7 +2,7 @@
  * Central access point for the game's pop-ups. Message, question, quest, map and server frames go
  * to the shared UI stack through UI.instance.Show, each with its serialized UIFrameInfo and the
  * arguments that frame reads through OnParams. Splash notices take a separate path. Callers append
- * argument arrays to _splashQueue, and one loop started in Awake takes them out one at a time,
+ * argument arrays to _splashQueue, and one loop started in OnEnable takes them out one at a time,
  * clones the frame under the splash root and destroys it after its time or a skip. Level-up and
  * ability-unlock events add to that queue while the object is enabled. The fade and waiting
  * overlays each run as a restartable coroutine that animates a smooth value.
@@ -122,9 +122,6 @@ public sealed class UIGame : MonoBehaviour
 		MonoBehaviourUtils.CheckGlobalInstance(this, ref _instance);
 		GameObjectUtils.ChangeActive(_fadeRoot, false);
 		GameObjectUtils.ChangeActive(_clickObject.gameObject, false);
-		// Starts the loop that drains _splashQueue. Nothing else starts it, so splash notices only
-		// appear after Awake has run.
-		this.RestartCoroutine(CoCheckSplash);
 	}
 
 	void OnEnable()
@@ -133,6 +130,10 @@ public sealed class UIGame : MonoBehaviour
 		// object is disabled queue no splash.
 		Messenger.AddListener(Profile.EventType.LevelUp, OnLevelUp);
 		Messenger.AddListener<AAbility>(AAbility.EventType.Unlock, OnAbilityUnlock);
+		// Starts the loop that drains _splashQueue; deactivating the object stops it with the
+		// splash it was showing, whose clone goes and whose entry is shown again.
+		TransformUtils.DestroyChildren(_splashRoot);
+		this.RestartCoroutine(CoCheckSplash);
 	}
 
 	void OnDisable()
@@ -246,10 +247,10 @@ public sealed class UIGame : MonoBehaviour
 				yield return new WaitForSeconds(0.5f);
 			}
 			// Entries are shown first in, first out. The loop yields on each splash, so only one
-			// is on screen at a time.
+			// is on screen at a time; an entry leaves the queue once its splash is over.
 			object[] args = _splashQueue.First();
-			_splashQueue.RemoveAt(0);
 			yield return StartCoroutine(C_ShowSplash(args));
+			_splashQueue.RemoveAt(0);
 		}
 	}
 

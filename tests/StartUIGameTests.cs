@@ -86,6 +86,23 @@ public class StartUIGameTests
 	}
 
 	[Fact]
+	public void SplashesGoOnAfterTheUIIsTurnedOffAndOn()
+	{
+		World.Boot();
+		G.AddSplashMessage("first", 1f);
+		World.RunUntil(() => Label("Splash/Text") == "first");
+		GameObject ui = G.gameObject, shown = GameObject.Find("Splash");
+		ui.SetActive(false);
+		PlayerLoop.RunFrame();
+		ui.SetActive(true);
+		G.AddSplashMessage("second", 1f);
+		// The interrupted one does not stay: it is shown again, then the next.
+		World.RunUntil(() => GameObject.Find("Splash") != shown && Label("Splash/Text") == "first");
+		World.RunUntil(() => Label("Splash/Text") == "second");
+		Assert.Single(Object.FindObjectsOfType<UIMessageSplash>());
+	}
+
+	[Fact]
 	public void ResourcesEndedFrameIsShownOnceOrBroughtBack()
 	{
 		BootToMap();
