@@ -42,7 +42,7 @@ public class UILevelGameResourceView : MonoBehaviour
 	{
 		// Reacts to the level resource and also to its experience resource, because experience
 		// changes move the bar.
-		if (resource == _resource || resource == _resource.expResource)
+		if (_resource != null && (resource == _resource || resource == _resource.expResource))
 		{
 			UpdateView();
 		}
@@ -68,7 +68,7 @@ public class UILevelGameResourceView : MonoBehaviour
 	void OnEnable()
 	{
 		Messenger.AddListener<GameResourceInfo>(GameResourceInfo.EventType.ResourceCountChange, OnChangeCount);
-		if (_started)
+		if (_started && _resource != null)
 		{
 			UpdateView();
 		}

@@ -36,6 +36,26 @@ public class StartViewsTests
 	}
 
 	[Fact]
+	public void LevelViewWaitsForItsResource()
+	{
+		World.Boot();
+		GameObject go = new GameObject("Level");
+		go.AddComponent<UILevelGameResourceView>(); // a view whose resource is set later
+		PlayerLoop.RunFrame();
+		Profile.instance.experiense = 130;
+		var errors = new System.Collections.Generic.List<string>();
+		System.Action<string, string, LogType> onError = (m, st, t) => { if (t == LogType.Exception) errors.Add(m); };
+		Debug.onLog += onError;
+		try
+		{
+			go.SetActive(false);
+			go.SetActive(true);
+		}
+		finally { Debug.onLog -= onError; }
+		Assert.Empty(errors);
+	}
+
+	[Fact]
 	public void RefillShowsItsPriceAndTogglesFollowSettings()
 	{
 		BootToPort();
