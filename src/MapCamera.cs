@@ -156,7 +156,8 @@ public class MapCamera : MonoBehaviour
 			_isFirstFrame = false;
 			SetPosition();
 		}
-		else if (_smoothingTime > 0)
+		// In edit mode Start creates no follower, so the camera snaps there.
+		else if (_smoothingTime > 0 && _follower != null)
 		{
 			SetSmoothPosition();
 		}
