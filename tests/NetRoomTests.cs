@@ -87,6 +87,21 @@ public class NetRoomTests
 	}
 
 	[Fact]
+	public void AFailedConnectRetriedFromItsCallbackConnects()
+	{
+		BootInLobby();
+		bool? disconnected = null;
+		Assert.True(Net.Disconnect(r => disconnected = r));
+		World.RunUntil(() => disconnected == true);
+		PhotonCloud.reachable = false;
+		bool? retried = null;
+		Assert.True(Net.Connect(r => { PhotonCloud.reachable = true; retried = Net.Connect(null); }));
+		World.RunUntil(() => retried != null);
+		Assert.True(retried);
+		World.RunUntil(() => Net.inLobby);
+	}
+
+	[Fact]
 	public void FailedJoinsTearDownAndReportFalse()
 	{
 		BootInLobby();

@@ -30,9 +30,10 @@ namespace Vellatix.Photon
 				return false;
 			}
 
-			_callback.SafeInvoke(result);
+			var callback = _callback;
 			_callback = null;
 			executed = false;
+			callback.SafeInvoke(result);
 			
 			return true;
 		}
