@@ -102,6 +102,27 @@ public class NetRoomTests
 	}
 
 	[Fact]
+	public void ADroppedJoinAndATakenRoomNameReportFalse()
+	{
+		BootInLobby();
+		PhotonCloud.CreateRoomAsOtherPlayer("Sea", "a", 4, Rid(2));
+		bool? joined = null, created = null;
+		Assert.True(Net.JoinRoom("Sea", r => joined = r));
+		PhotonCloud.DropConnection();
+		World.RunUntil(() => joined != null);
+		Assert.False(joined);
+
+		Assert.True(Net.Connect(null));
+		World.RunUntil(() => Net.inLobby);
+		Assert.True(Net.CreateRoom(Room("Duel"), "Sea", true, true, r => created = r));
+		World.RunUntil(() => created != null);
+		Assert.False(created);
+		Assert.True(Net.JoinRoom("Sea", r => joined = r));
+		World.RunUntil(() => GameRoom.instance != null);
+		Assert.True(joined);
+	}
+
+	[Fact]
 	public void FailedJoinsTearDownAndReportFalse()
 	{
 		BootInLobby();

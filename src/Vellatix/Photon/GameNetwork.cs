@@ -295,7 +295,8 @@ namespace Vellatix.Photon {
 				return false;
 
 			_joinRoomAsync.Start(callback);
-			PhotonNetwork.JoinRoom(roomInfo.name);
+			if (!PhotonNetwork.JoinRoom(roomInfo.name))
+				_joinRoomAsync.Finish(false);
 
 			return true;
 		}
@@ -457,6 +458,14 @@ namespace Vellatix.Photon {
 				_createRoomAsync.Finish(true);
 		}
 
+		private void OnPhotonCreateRoomFailed()
+		{
+			Debug.Log("OnPhotonCreateRoomFailed");
+
+			if (_createRoomAsync.executed)
+				_createRoomAsync.Finish(false);
+		}
+
 		private void OnJoinedRoom()
 		{
 			Debug.Log("OnJoinedRoom");
@@ -474,11 +483,13 @@ namespace Vellatix.Photon {
 				return;
 			}
 
-			// Only one GameRoom exists at a time; if one is still registered, this returns before
-			// cloning a new one.
+			// Only one GameRoom exists at a time; if one is still registered, this finishes a pending
+			// join with false and returns before cloning a new one.
 			if (GameRoom.instance != null)
 			{
 				Debug.LogError("Some GameRoom already exists " + GameRoom.instance, GameRoom.instance);
+				if (_joinRoomAsync.executed)
+					_joinRoomAsync.Finish(false);
 				return;
 			}
 
@@ -560,10 +571,17 @@ namespace Vellatix.Photon {
 		{
 			Debug.Log("OnDisconnectedFromPhoton");
 
-			// This callback fires for any disconnect, but it only finishes a request that
-			// Disconnect started.
+			// This callback fires for any disconnect. It finishes a request that Disconnect started,
+			// a join or create that the drop cut short with false, and a pending leave with true,
+			// since the client is out of the room all the same.
 			if (_disconnectAsync.executed)
 				_disconnectAsync.Finish(true);
+			if (_joinRoomAsync.executed)
+				_joinRoomAsync.Finish(false);
+			if (_createRoomAsync.executed)
+				_createRoomAsync.Finish(false);
+			if (_leftRoomAsync.executed)
+				_leftRoomAsync.Finish(true);
 
 			disconnectedPhoton.SafeInvoke();
 		}
