@@ -44,6 +44,9 @@ public class NetRoomTests
 		World.RunUntil(() => room.isGameStarted && room.isGameInited);
 		Assert.False(PhotonNetwork.room.open);
 		Assert.Single(rival.Rpcs("GameStartedRpc"));
+		room.StartGame(); // already started: nothing is sent again
+		PlayerLoop.RunFrames(2);
+		Assert.Single(rival.Rpcs("GameStartedRpc"));
 
 		room.FinishGame();
 		World.RunUntil(() => GameRoom.instance == null && Net.inLobby);

@@ -235,6 +235,7 @@ namespace Vellatix.Photon {
 			if (isGameStarted)
 			{
 				Debug.LogWarning("Game already started");
+				return;
 			}
 			room.open = false;
 			OnStartGame();
@@ -265,9 +266,10 @@ namespace Vellatix.Photon {
 
 		public void FinishGame()
 		{
-			if (!isGameFinished)
+			if (isGameFinished)
 			{
-				Debug.LogWarning("Game not finished");
+				Debug.LogWarning("Game already finished");
+				return;
 			}
 			OnFinishGame();
 		}
