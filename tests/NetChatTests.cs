@@ -79,6 +79,7 @@ public class NetChatTests
 		var invite = ChatMessage.Create<GameInvite>("me", 30);
 		invite.sender = "fb-friend";
 		invite.roomTypeId = 1;
+		PhotonCloud.ChatUser("fb-friend").SendPrivateMessage("me", "{\"guid\": \"old\", \"sender\": \"fb-friend\"}"); // no type: skipped
 		PhotonCloud.ChatUser("fb-friend").SendPrivateMessage("me", invite.GetJson());
 		World.RunUntil(() => Chat.newMessages.Any());
 		Assert.Equal(1, ((GameInvite)Chat.newMessages.Single()).roomTypeId);

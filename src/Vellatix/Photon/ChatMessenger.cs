@@ -307,8 +307,8 @@ namespace Vellatix.Photon
 			{
 				var message = CreateReceivedChatMessage(senders[i], messages[i], channelName);
 
-				// Messages from local user should skipped
-				if (message.isFromLocal) continue;
+				// Messages from local user and of unknown type should skipped
+				if (message == null || message.isFromLocal) continue;
 
 				_receivedMessages.Add(message.guid, message);
 				OnReceiveMessage(message);
@@ -326,8 +326,8 @@ namespace Vellatix.Photon
 		{
 			var chatMessage = CreateReceivedChatMessage(sender, message, channelName);
 
-			// Messages from local user should skipped
-			if (chatMessage.isFromLocal) return;
+			// Messages from local user and of unknown type should skipped
+			if (chatMessage == null || chatMessage.isFromLocal) return;
 			
 			_receivedMessages.Add(chatMessage.guid, chatMessage);
 			OnReceiveMessage(chatMessage);
@@ -384,7 +384,12 @@ namespace Vellatix.Photon
 			var messageHash = Hash.FromString(message.ToString());
 			var chatMessageType = messageHash.GetString("type", string.Empty);
 			var messageType = Type.GetType(chatMessageType);
-			if (messageType != null && !typeof(ChatMessage).IsAssignableFrom(messageType))
+			if (messageType == null)
+			{
+				Debug.LogError("Unknown chat message type " + chatMessageType);
+				return null;
+			}
+			if (!typeof(ChatMessage).IsAssignableFrom(messageType))
 			{
 				throw new InvalidCastException("Type " + chatMessageType + " is not a " + typeof(ChatMessage).FullName);
 			}
