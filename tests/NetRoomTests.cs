@@ -44,6 +44,9 @@ public class NetRoomTests
 		World.RunUntil(() => room.isGameStarted && room.isGameInited);
 		Assert.False(PhotonNetwork.room.open);
 		Assert.Single(rival.Rpcs("GameStartedRpc"));
+		room.StartGame(); // already started: nothing is sent again
+		PlayerLoop.RunFrames(2);
+		Assert.Single(rival.Rpcs("GameStartedRpc"));
 
 		room.FinishGame();
 		World.RunUntil(() => GameRoom.instance == null && Net.inLobby);
@@ -84,6 +87,42 @@ public class NetRoomTests
 		Assert.Equal("Can't disconnect: connecting", Net.CheckDisconnectError());
 		World.RunUntil(() => connected == false);
 		Assert.True(Net.CanConnect());
+	}
+
+	[Fact]
+	public void AFailedConnectRetriedFromItsCallbackConnects()
+	{
+		BootInLobby();
+		bool? disconnected = null;
+		Assert.True(Net.Disconnect(r => disconnected = r));
+		World.RunUntil(() => disconnected == true);
+		PhotonCloud.reachable = false;
+		bool? retried = null;
+		Assert.True(Net.Connect(r => { PhotonCloud.reachable = true; retried = Net.Connect(null); }));
+		World.RunUntil(() => retried != null);
+		Assert.True(retried);
+		World.RunUntil(() => Net.inLobby);
+	}
+
+	[Fact]
+	public void ADroppedJoinAndATakenRoomNameReportFalse()
+	{
+		BootInLobby();
+		PhotonCloud.CreateRoomAsOtherPlayer("Sea", "a", 4, Rid(2));
+		bool? joined = null, created = null;
+		Assert.True(Net.JoinRoom("Sea", r => joined = r));
+		PhotonCloud.DropConnection();
+		World.RunUntil(() => joined != null);
+		Assert.False(joined);
+
+		Assert.True(Net.Connect(null));
+		World.RunUntil(() => Net.inLobby);
+		Assert.True(Net.CreateRoom(Room("Duel"), "Sea", true, true, r => created = r));
+		World.RunUntil(() => created != null);
+		Assert.False(created);
+		Assert.True(Net.JoinRoom("Sea", r => joined = r));
+		World.RunUntil(() => GameRoom.instance != null);
+		Assert.True(joined);
 	}
 
 	[Fact]
