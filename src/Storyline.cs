@@ -464,7 +464,6 @@ public partial class Storyline : MonoBehaviour
                 else
                 {
                     yield return ship.RepairWindow(Messenger.MessengerMode.DONT_REQUIRE_LISTENER);
-                    yield break;
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,18 @@ public class QuestStorylineTests
 
 		Assert.Equal("Map Ready", tutorialPlayed); // auto-started once the map was up
 		Assert.Single(Profile.instance.ships); // the first quest's own ship
+	}
+
+	[Fact]
+	public void AWinWithTwoDamagedShipsStillShowsTheCompleteWindowAfterTheirRepairs()
+	{
+		QuestFlow.Boot();
+		Profile profile = Profile.instance;
+		profile.AddShip(Assets.GetItem<ShipInfo>("Brig"));
+		profile.AddShip(Assets.GetItem<ShipInfo>("Brig"));
+		foreach (Ship ship in profile.ships) ship.SendMessage("OnDamage", new Damage { power = 10f }); // hits kept from earlier battles
+		Assert.Equal(2, profile.teamInDanger.Count());
+		QuestFlow.Win(QuestFlow.Get("Daily")); // a repair pass for each ship, then the complete window
 	}
 
 	[Fact]
