@@ -223,8 +223,7 @@ public class LocalServerProfile: ServerProfile {
 	}
 	
 	/// <summary>
-	/// Every record is added whatever GetItem returns for its name, unlike the ability and skill
-	/// parsers.
+	/// Records whose name matches no GoodInfo asset are dropped, as in the ability and skill parsers.
 	/// </summary>
 	public static ServerProfileCargo[] ShipCargoFromString(int appVersion, string cargoString){
 		var cargoList = new List<ServerProfileCargo>();
@@ -235,7 +234,8 @@ public class LocalServerProfile: ServerProfile {
 
 				foreach (var cs in cargos){
 					var info = cs.Split('|');
-					cargoList.Add(new ServerProfileCargo(){goodInfo = Assets.GetItem<GoodInfo>(info[0]), count = int.Parse(info[1])});
+					var gi = Assets.GetItem<GoodInfo>(info[0]);
+					if (gi != null)	cargoList.Add(new ServerProfileCargo(){goodInfo = gi, count = int.Parse(info[1])});
 				}
 			}
 		}

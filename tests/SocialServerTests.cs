@@ -57,7 +57,7 @@ public class SocialServerTests : IDisposable
 	public void ProfileStringsRoundTripAndOnlyKnownAppVersionsAreRead()
 	{
 		World.Boot();
-		var hash = Hash.FromString("{\"identities\":[\"d\",\"f\",null,null],\"data\":{\"appVersion\":1,\"ships\":\"Brig|2;Frigate|4\",\"skills\":\"CritRate|2;Nope|1\",\"abilities\":\"Tornado|True\",\"cargo\":\"Rum|3;Spices|0\",\"quests\":\"StartGroup:Quest_MQ_Tutorial_1\"}}");
+		var hash = Hash.FromString("{\"identities\":[\"d\",\"f\",null,null],\"data\":{\"appVersion\":1,\"ships\":\"Brig|2;Frigate|4\",\"skills\":\"CritRate|2;Nope|1\",\"abilities\":\"Tornado|True\",\"cargo\":\"Rum|3;Spices|0;Pearls|2\",\"quests\":\"StartGroup:Quest_MQ_Tutorial_1\"}}");
 		var p = new LocalServerProfile(hash);
 		Assert.Equal("CritRate", p.serverSkills.Single().skill.name);
 		Assert.Equal("Quest_MQ_Tutorial_1", LocalServerProfile.QuestLineFromString(p.quests)["StartGroup"]);
@@ -65,7 +65,7 @@ public class SocialServerTests : IDisposable
 		p.Encode(encoded);
 		Hash data = encoded.GetChild("data");
 		Assert.Equal("Brig|2;Frigate|4", data.GetString("ships", null));
-		Assert.Equal("Rum|3", data.GetString("cargo", null));
+		Assert.Equal("Rum|3", data.GetString("cargo", null)); // Pearls, a good the game no longer has, is left out
 		Assert.Equal("CritRate|2", data.GetString("skills", null));
 		Assert.Equal("Tornado|True", data.GetString("abilities", null));
 		Assert.Equal("f", new LocalServerProfile(encoded).facebookId);
