@@ -309,8 +309,9 @@ public class MapGameServer : MonoBehaviour, IMapBlocker, IBlocker
 		waterSpray.transform.parent = additionalCloneGraphics.transform;
 		waterSpray.transform.localPosition = UnityEngine.Vector3.zero;
 		
-		// Only this graphics object and the UI badge are stored for OnHideCell to destroy.
-		ep.graphics = additionalCloneGraphics;
+		// The cloned ship, which holds the graphics and the spray, and the UI badge are stored for
+		// OnHideCell to destroy.
+		ep.graphics = additionalMapShip;
 
 		var allyUI = ObjectUtils.Clone(_battleCellViewPrefab);
 		allyUI.SetProfile(ep.serverProfile);

@@ -286,6 +286,13 @@ public class SocialServerTests : IDisposable
 		string[] names = GameServerManager.instance.enemiesProfiles.Select(p => p.userName).ToArray();
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<UILabel>(), l => l.GetComponentInParent<UIMapBattleCellView>() != null && names.Contains(l.text));
 
+		// Sailing back out of sight hides the rival's cell, and its ship goes with its badge.
+		UI.instance.GetCurrentFrame(MapTestWorld.Frame("StartServerProfile").layer).SendMessage("Hide");
+		MapTestWorld.Tap(map, 5, 4);
+		World.RunUntil(() => !map.playerShip.isMoving && !map.mapCamera.GetViewCells().Contains(rival));
+		PlayerLoop.RunFrames(2);
+		Assert.Equal(UnityEngine.Object.FindObjectsOfType<UIMapBattleCellView>().Length, MapGameServer.instance.transform.childCount);
+
 		World.RunUntil(() => Profile.instance.money != money, 3000);
 		Assert.Equal(money + 50 - 20, Profile.instance.money);
 		Assert.Equal(spec + 3, Profile.instance.specRes);
