@@ -208,7 +208,7 @@ static public class GameServer
 		}
 	}
 	static int _eventsCount = 0;
-	static float _eventsLastQueryTime = 0;
+	static float _eventsLastQueryTime = Mathf.NegativeInfinity;
 
 	static public void CreateEvent(ServerEvent e, Action<bool> completed)
 	{
@@ -251,7 +251,7 @@ static public class GameServer
 		args.Set("events", events.Select(e => e.id).ToArray());
 
 		Post("eventsConsume", args, (web) => {
-			completed(true);
+			completed(!web.hasError && web.hash.GetBool("result", false));
 		});
 	}
 	

@@ -43,11 +43,12 @@ public class SocialPlatforms : MonoBehaviour
 	#region Methods
 
 	/// <summary>
-	/// Falls back to None while no instance exists, so the static helpers log nothing then.
+	/// Falls back to the default Important while no instance exists, so a missing instance is
+	/// still reported.
 	/// </summary>
 	public static DebugMode debugMode
 	{
-		get { return _instance != null ? _instance._debugMode : DebugMode.None; }
+		get { return _instance != null ? _instance._debugMode : DebugMode.Important; }
 	}
 
 	public static SocialPlatforms instance
