@@ -136,6 +136,13 @@ public class StartTests
 		finish(null);
 		cached.Get(v => a = v);
 		Assert.Equal(3, loads);
+
+		// A callback that asks again when the load gave null is answered by the next load.
+		string again = null;
+		cached.Get(v => { if (v == null) cached.Get(w => again = w); });
+		finish(null);
+		finish("y");
+		Assert.Equal((4, "y"), (loads, again));
 	}
 
 	[Fact]

@@ -43,8 +43,11 @@ namespace Vellatix
                         _value = res;
                         if (_wait != null)
                         {
-                            _wait(_value);
+                            // The queue is emptied before the callbacks run, so a callback that
+                            // calls Get again is queued for a fresh load instead of being wiped.
+                            var wait = _wait;
                             _wait = null;
+                            wait(_value);
                         }
                     });
                 }
