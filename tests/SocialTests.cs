@@ -196,6 +196,11 @@ public class SocialTests : IDisposable
 		Messenger.RemoveListener(SocialController.EventType.GoogleLogout, onLogout);
 		Assert.True(loggedOut);
 		Assert.False(RegistryGame.LoadSocialData()["Google"]["loggedIn"].boolean);
+		// Another account that signs in then is itself, not the one that signed out.
+		PluginStandIn.googlePlayerId = "g-other-" + Guid.NewGuid().ToString("N");
+		google.Login();
+		World.RunUntil(() => google.isLoggedIn);
+		Assert.Equal(PluginStandIn.googlePlayerId, google.playerId);
 	}
 
 	[Fact]

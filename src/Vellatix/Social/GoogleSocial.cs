@@ -18,13 +18,13 @@ namespace Vellatix.Social
     public class GoogleSocial : SocialBase
     {
         /// <summary>
-        /// Local player info, filled lazily by GetPlayerInfo and cleared by Logout.
+        /// Local player info, filled lazily by GetPlayerInfo and cleared by Logout and sign-out.
         /// </summary>
         private GPGPlayerInfo _playerInfo;
 
         /// <summary>
-        /// Loaded avatar texture; it is null until a load succeeds, and again after Logout or a
-        /// failed load.
+        /// Loaded avatar texture; it is null until a load succeeds, and again after Logout, a
+        /// sign-out or a failed load.
         /// </summary>
         private Texture2D _avatar;
         /// <summary>
@@ -255,8 +255,12 @@ namespace Vellatix.Social
 
         private void OnUserSignedOutEvent()
         {
-            // The cleared flag is saved so the next launch does not try silent sign-in, then the
-            // logged-out notifications are raised.
+            // As in Logout, the cached player info, avatar and pending avatar callbacks are
+            // dropped so the next account loads its own; the cleared flag is saved so the next
+            // launch does not try silent sign-in, then the logged-out notifications are raised.
+            _playerInfo = null;
+            _avatar = null;
+            _avatarCompleted = null;
             _wasLoggedIn = false;
             SaveData();
             OnLoggedOut();
