@@ -145,6 +145,12 @@ public class SocialTests : IDisposable
 		SocialPlatforms.SyncAchievments();
 		Assert.True(Assets.GetItem<AAchievment>("Builder").isCompleted);
 		Assert.Equal("CgkIquestunlock", Requests("PlayGameServices", "unlockAchievement").Single().args[0]);
+		// Progress reaches the service as the steps it lacks, however often the same value is reported.
+		AAchievment invincible = Assets.GetItem<AAchievment>("Invincible");
+		invincible.currentValue = 3;
+		SocialPlatforms.ProgressAchievment(invincible, null);
+		SocialPlatforms.ProgressAchievment(invincible, null);
+		Assert.Equal(3, PlayGameServices.getAllAchievementMetadata().Single(a => a.achievementId == "CgkIinvincible").completedSteps);
 		World.RunUntil(() => GameHost.server.FindProfile(null, null, null, id) != null);
 		World.RunUntil(() => SocialController.instance.myAvatar != null);
 

@@ -440,9 +440,12 @@ namespace Vellatix.Social
 
         public override void ReportAchievment(string id, int currentValue, int maxValue, Action<bool> callback)
         {
-            // currentValue is passed as the increment step for the achievement, and the callback
-            // gets true at once.
-            PlayGameServices.incrementAchievement(id, currentValue);
+            // The service adds the steps it is given, so only the steps it still lacks toward
+            // currentValue are sent, and a repeated report sends none; the callback gets true at
+            // once.
+            var gpgAch = PlayGameServices.getAllAchievementMetadata().Find(a => a.achievementId == id);
+            var steps = currentValue - (gpgAch != null ? gpgAch.completedSteps : 0);
+            if (steps > 0) PlayGameServices.incrementAchievement(id, steps);
             if (callback != null) callback(true);
         }
 
