@@ -124,6 +124,20 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
+	public void LoginOnAnOpenSessionCompletesAndLoginWriteAsksForPublishRights()
+	{
+		Boot(RuntimePlatform.Android);
+		FacebookSocialMobile fb = LoginFacebook("fb-" + Guid.NewGuid().ToString("N"));
+		bool loggedIn = false;
+		fb.LoggedIn += () => loggedIn = true;
+		fb.Login();
+		World.RunUntil(() => loggedIn);
+		fb.LoginWrite();
+		World.RunUntil(() => FacebookAndroid.getSessionPermissions().Contains("publish_stream"));
+		Assert.True(Reauthorized(fb));
+	}
+
+	[Fact]
 	public void GoogleSignInShowsWaitingLinksTheProfileAndSubmitsScores()
 	{
 		Boot(RuntimePlatform.Android);

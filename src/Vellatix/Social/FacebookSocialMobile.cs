@@ -2,10 +2,10 @@
  * Android Facebook backend built on the Prime31 FacebookAndroid plugin. Initialisation checks the
  * stored session on the server; when it is valid, it restores the saved id and name and fetches
  * the profile with GetMe, and otherwise it ends initialisation logged out. Login opens a
- * read-permission session if none is valid, and the session-opened event calls GetMe, which stores
- * the profile, saves it and raises initialised and logged-in. LoginWrite also requests publish
- * permissions once the session opens. Avatar and friends come through CachedResource loaders that
- * Logout clears along with the id and name.
+ * read-permission session if none is valid (a valid one counts as opened at once), and the
+ * session-opened event calls GetMe, which stores the profile, saves it and raises initialised and
+ * logged-in. LoginWrite also requests publish permissions once the session opens. Avatar and
+ * friends come through CachedResource loaders that Logout clears along with the id and name.
  */
 using System;
 using System.Linq;
@@ -325,11 +325,13 @@ namespace Vellatix.Social
         {
             Debug.Log("LOGIN FIRED");
 
-            // A valid existing session starts no new login; otherwise a login with an empty
-            // read-permission list is opened.
+            // A valid existing session starts no new login and counts as opened at once;
+            // otherwise a login with an empty read-permission list is opened.
             _reauthorizedOk = false;
             if(!FacebookAndroid.isSessionValid())
                 FacebookAndroid.loginWithReadPermissions(new string[0]);
+            else
+                OnSessionOpenedEvent();
         }
 
         private void GetMe()
