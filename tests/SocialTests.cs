@@ -75,9 +75,20 @@ public class SocialTests : IDisposable
 		fb.GetFriends(f => friends = f);
 		World.RunUntil(() => friends != null);
 		Assert.Contains(friend, friends);
-		bool posted = false;
-		fb.ReportScore(42, r => posted = r);
-		World.RunUntil(() => posted);
+		// A report without a callback, which the editor backend allows, posts and answers no one.
+		var thrown = new List<string>();
+		Action<string, string, LogType> hook = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+		Debug.onLog += hook;
+		try
+		{
+			fb.ReportScore(41, null);
+			World.RunUntil(() => { lock (GameHost.server.syncRoot) return GameHost.server.graphScores.ContainsKey(id); });
+			bool posted = false;
+			fb.ReportScore(42, r => posted = r);
+			World.RunUntil(() => posted);
+		}
+		finally { Debug.onLog -= hook; }
+		Assert.Empty(thrown);
 		lock (GameHost.server.syncRoot) Assert.Equal(42, GameHost.server.graphScores[id]);
 		fb.InviteFriends();
 		Assert.Equal("apprequests", Requests("FacebookAndroid", "showDialog").Last().args[0]);

@@ -226,11 +226,12 @@ namespace Vellatix.Social
         public override void ReportScore(int score, Action<bool> callback)
         {
             var args = new Dictionary<string, string>() { { "score", score.ToString() } };
-            // Posts to "<playerId>/scores"; the callback runs only when the response has no error.
+            // Posts to "<playerId>/scores"; the callback, if any, runs only when the response has
+            // no error.
             FacebookPost(_playerId + "/scores", args, (web) =>
             {
                 if(web.error == null)
-                    callback(true);
+                    callback.SafeInvoke(true);
             });
         }
 
