@@ -255,12 +255,15 @@ namespace Vellatix.Social
 
         private void OnUserSignedOutEvent()
         {
-            // As in Logout, the cached player info, avatar and pending avatar callbacks are
-            // dropped so the next account loads its own; the cleared flag is saved so the next
-            // launch does not try silent sign-in, then the logged-out notifications are raised.
+            // As in Logout, the cached player info, avatar, pending avatar callbacks and any
+            // running image load are dropped so the next account loads its own; the cleared flag
+            // is saved so the next launch does not try silent sign-in, then the logged-out
+            // notifications are raised.
             _playerInfo = null;
             _avatar = null;
             _avatarCompleted = null;
+            this.StopCoroutine<string>(C_LoadImage);
+            _loadingImage = false;
             _wasLoggedIn = false;
             SaveData();
             OnLoggedOut();
@@ -364,13 +367,15 @@ namespace Vellatix.Social
 
         public override void Logout()
         {
-            // Signs out, then drops the cached player info, avatar and pending avatar callbacks so
-            // a later sign-in loads fresh data, and finally saves the cleared flag and raises
-            // logged-out.
+            // Signs out, then drops the cached player info, avatar, pending avatar callbacks and
+            // any running image load so a later sign-in loads fresh data, and finally saves the
+            // cleared flag and raises logged-out.
             PlayGameServices.signOut();
             _playerInfo = null;
             _avatar = null;
             _avatarCompleted = null;
+            this.StopCoroutine<string>(C_LoadImage);
+            _loadingImage = false;
             _wasLoggedIn = false;
             SaveData();
             OnLoggedOut();
