@@ -75,9 +75,20 @@ public class SocialTests : IDisposable
 		fb.GetFriends(f => friends = f);
 		World.RunUntil(() => friends != null);
 		Assert.Contains(friend, friends);
-		bool posted = false;
-		fb.ReportScore(42, r => posted = r);
-		World.RunUntil(() => posted);
+		// A report without a callback, which the editor backend allows, posts and answers no one.
+		var thrown = new List<string>();
+		Action<string, string, LogType> hook = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+		Debug.onLog += hook;
+		try
+		{
+			fb.ReportScore(41, null);
+			World.RunUntil(() => { lock (GameHost.server.syncRoot) return GameHost.server.graphScores.ContainsKey(id); });
+			bool posted = false;
+			fb.ReportScore(42, r => posted = r);
+			World.RunUntil(() => posted);
+		}
+		finally { Debug.onLog -= hook; }
+		Assert.Empty(thrown);
 		lock (GameHost.server.syncRoot) Assert.Equal(42, GameHost.server.graphScores[id]);
 		fb.InviteFriends();
 		Assert.Equal("apprequests", Requests("FacebookAndroid", "showDialog").Last().args[0]);
@@ -124,6 +135,20 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
+	public void LoginOnAnOpenSessionCompletesAndLoginWriteAsksForPublishRights()
+	{
+		Boot(RuntimePlatform.Android);
+		FacebookSocialMobile fb = LoginFacebook("fb-" + Guid.NewGuid().ToString("N"));
+		bool loggedIn = false;
+		fb.LoggedIn += () => loggedIn = true;
+		fb.Login();
+		World.RunUntil(() => loggedIn);
+		fb.LoginWrite();
+		World.RunUntil(() => FacebookAndroid.getSessionPermissions().Contains("publish_stream"));
+		Assert.True(Reauthorized(fb));
+	}
+
+	[Fact]
 	public void GoogleSignInShowsWaitingLinksTheProfileAndSubmitsScores()
 	{
 		Boot(RuntimePlatform.Android);
@@ -145,6 +170,12 @@ public class SocialTests : IDisposable
 		SocialPlatforms.SyncAchievments();
 		Assert.True(Assets.GetItem<AAchievment>("Builder").isCompleted);
 		Assert.Equal("CgkIquestunlock", Requests("PlayGameServices", "unlockAchievement").Single().args[0]);
+		// Progress reaches the service as the steps it lacks, however often the same value is reported.
+		AAchievment invincible = Assets.GetItem<AAchievment>("Invincible");
+		invincible.currentValue = 3;
+		SocialPlatforms.ProgressAchievment(invincible, null);
+		SocialPlatforms.ProgressAchievment(invincible, null);
+		Assert.Equal(3, PlayGameServices.getAllAchievementMetadata().Single(a => a.achievementId == "CgkIinvincible").completedSteps);
 		World.RunUntil(() => GameHost.server.FindProfile(null, null, null, id) != null);
 		World.RunUntil(() => SocialController.instance.myAvatar != null);
 
@@ -196,6 +227,11 @@ public class SocialTests : IDisposable
 		Messenger.RemoveListener(SocialController.EventType.GoogleLogout, onLogout);
 		Assert.True(loggedOut);
 		Assert.False(RegistryGame.LoadSocialData()["Google"]["loggedIn"].boolean);
+		// Another account that signs in then is itself, not the one that signed out.
+		PluginStandIn.googlePlayerId = "g-other-" + Guid.NewGuid().ToString("N");
+		google.Login();
+		World.RunUntil(() => google.isLoggedIn);
+		Assert.Equal(PluginStandIn.googlePlayerId, google.playerId);
 	}
 
 	[Fact]

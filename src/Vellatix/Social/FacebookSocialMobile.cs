@@ -2,10 +2,10 @@
  * Android Facebook backend built on the Prime31 FacebookAndroid plugin. Initialisation checks the
  * stored session on the server; when it is valid, it restores the saved id and name and fetches
  * the profile with GetMe, and otherwise it ends initialisation logged out. Login opens a
- * read-permission session if none is valid, and the session-opened event calls GetMe, which stores
- * the profile, saves it and raises initialised and logged-in. LoginWrite also requests publish
- * permissions once the session opens. Avatar and friends come through CachedResource loaders that
- * Logout clears along with the id and name.
+ * read-permission session if none is valid (a valid one counts as opened at once), and the
+ * session-opened event calls GetMe, which stores the profile, saves it and raises initialised and
+ * logged-in. LoginWrite also requests publish permissions once the session opens. Avatar and
+ * friends come through CachedResource loaders that Logout clears along with the id and name.
  */
 using System;
 using System.Linq;
@@ -226,11 +226,12 @@ namespace Vellatix.Social
         public override void ReportScore(int score, Action<bool> callback)
         {
             var args = new Dictionary<string, string>() { { "score", score.ToString() } };
-            // Posts to "<playerId>/scores"; the callback runs only when the response has no error.
+            // Posts to "<playerId>/scores"; the callback, if any, runs only when the response has
+            // no error.
             FacebookPost(_playerId + "/scores", args, (web) =>
             {
                 if(web.error == null)
-                    callback(true);
+                    callback.SafeInvoke(true);
             });
         }
 
@@ -325,11 +326,13 @@ namespace Vellatix.Social
         {
             Debug.Log("LOGIN FIRED");
 
-            // A valid existing session starts no new login; otherwise a login with an empty
-            // read-permission list is opened.
+            // A valid existing session starts no new login and counts as opened at once;
+            // otherwise a login with an empty read-permission list is opened.
             _reauthorizedOk = false;
             if(!FacebookAndroid.isSessionValid())
                 FacebookAndroid.loginWithReadPermissions(new string[0]);
+            else
+                OnSessionOpenedEvent();
         }
 
         private void GetMe()

@@ -18,13 +18,13 @@ namespace Vellatix.Social
     public class GoogleSocial : SocialBase
     {
         /// <summary>
-        /// Local player info, filled lazily by GetPlayerInfo and cleared by Logout.
+        /// Local player info, filled lazily by GetPlayerInfo and cleared by Logout and sign-out.
         /// </summary>
         private GPGPlayerInfo _playerInfo;
 
         /// <summary>
-        /// Loaded avatar texture; it is null until a load succeeds, and again after Logout or a
-        /// failed load.
+        /// Loaded avatar texture; it is null until a load succeeds, and again after Logout, a
+        /// sign-out or a failed load.
         /// </summary>
         private Texture2D _avatar;
         /// <summary>
@@ -255,8 +255,15 @@ namespace Vellatix.Social
 
         private void OnUserSignedOutEvent()
         {
-            // The cleared flag is saved so the next launch does not try silent sign-in, then the
-            // logged-out notifications are raised.
+            // As in Logout, the cached player info, avatar, pending avatar callbacks and any
+            // running image load are dropped so the next account loads its own; the cleared flag
+            // is saved so the next launch does not try silent sign-in, then the logged-out
+            // notifications are raised.
+            _playerInfo = null;
+            _avatar = null;
+            _avatarCompleted = null;
+            this.StopCoroutine<string>(C_LoadImage);
+            _loadingImage = false;
             _wasLoggedIn = false;
             SaveData();
             OnLoggedOut();
@@ -360,13 +367,15 @@ namespace Vellatix.Social
 
         public override void Logout()
         {
-            // Signs out, then drops the cached player info, avatar and pending avatar callbacks so
-            // a later sign-in loads fresh data, and finally saves the cleared flag and raises
-            // logged-out.
+            // Signs out, then drops the cached player info, avatar, pending avatar callbacks and
+            // any running image load so a later sign-in loads fresh data, and finally saves the
+            // cleared flag and raises logged-out.
             PlayGameServices.signOut();
             _playerInfo = null;
             _avatar = null;
             _avatarCompleted = null;
+            this.StopCoroutine<string>(C_LoadImage);
+            _loadingImage = false;
             _wasLoggedIn = false;
             SaveData();
             OnLoggedOut();
@@ -436,9 +445,12 @@ namespace Vellatix.Social
 
         public override void ReportAchievment(string id, int currentValue, int maxValue, Action<bool> callback)
         {
-            // currentValue is passed as the increment step for the achievement, and the callback
-            // gets true at once.
-            PlayGameServices.incrementAchievement(id, currentValue);
+            // The service adds the steps it is given, so only the steps it still lacks toward
+            // currentValue are sent, and a repeated report sends none; the callback gets true at
+            // once.
+            var gpgAch = PlayGameServices.getAllAchievementMetadata().Find(a => a.achievementId == id);
+            var steps = currentValue - (gpgAch != null ? gpgAch.completedSteps : 0);
+            if (steps > 0) PlayGameServices.incrementAchievement(id, steps);
             if (callback != null) callback(true);
         }
 
