@@ -255,8 +255,9 @@ namespace Vellatix.Social
 
         private void OnUserSignedOutEvent()
         {
-            // As in Logout, the cached player info, avatar, pending avatar callbacks and any
-            // running image load are dropped so the next account loads its own; the cleared flag
+            // On a sign-out (reported by the service, found on resume, or from Logout), the cached
+            // player info, avatar, pending avatar callbacks and any running image load are
+            // dropped so the next account loads its own; the cleared flag
             // is saved so the next launch does not try silent sign-in, then the logged-out
             // notifications are raised.
             _playerInfo = null;
@@ -367,18 +368,9 @@ namespace Vellatix.Social
 
         public override void Logout()
         {
-            // Signs out, then drops the cached player info, avatar, pending avatar callbacks and
-            // any running image load so a later sign-in loads fresh data, and finally saves the
-            // cleared flag and raises logged-out.
+            // Signs out, then clears the cached data and raises logged-out as a sign-out does.
             PlayGameServices.signOut();
-            _playerInfo = null;
-            _avatar = null;
-            _avatarCompleted = null;
-            this.StopCoroutine<string>(C_LoadImage);
-            _loadingImage = false;
-            _wasLoggedIn = false;
-            SaveData();
-            OnLoggedOut();
+            OnUserSignedOutEvent();
         }
 
         public override void GetFriends(Action<string[]> completed)
