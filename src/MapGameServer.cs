@@ -313,11 +313,11 @@ public class MapGameServer : MonoBehaviour, IMapBlocker, IBlocker
 		// OnHideCell to destroy.
 		ep.graphics = additionalMapShip;
 
-		var allyUI = ObjectUtils.Clone(_battleCellViewPrefab);
-		allyUI.SetProfile(ep.serverProfile);
-		allyUI.transform.parent = _mapWorld.cellsViewRoot;
-		allyUI.transform.position = _map.CellPosition(ep.index);
-		ep.uiGraphics = allyUI.gameObject;
+		var cellView = ObjectUtils.Clone(_battleCellViewPrefab);
+		cellView.SetProfile(ep.serverProfile);
+		cellView.transform.parent = _mapWorld.cellsViewRoot;
+		cellView.transform.position = _map.CellPosition(ep.index);
+		ep.uiGraphics = cellView.gameObject;
 	}
 
 	void OnHideCell(int index)
