@@ -159,7 +159,7 @@ public class MapGameServer : MonoBehaviour, IMapBlocker, IBlocker
 				string message = string.Join("\n", listMessages.ToArray());
 				// The fourth argument is true only when gifts were present and their removal
 				// succeeded.
-				UIGame.instance.ShowMessage(message, string.Empty, null, giftResult && giftEvents.Length > 0 ? true : false, ShowOptions.Force);
+				UIGame.instance.ShowMessage(message, string.Empty, null, giftResult && giftEvents.Length > 0, ShowOptions.Force);
 			}
 		}
 	}
@@ -307,7 +307,7 @@ public class MapGameServer : MonoBehaviour, IMapBlocker, IBlocker
 		
 		GameObject waterSpray = ObjectUtils.Clone(_waterSprayPrefab);
 		waterSpray.transform.parent = additionalCloneGraphics.transform;
-		waterSpray.transform.localPosition = UnityEngine.Vector3.zero;
+		waterSpray.transform.localPosition = Vector3.zero;
 		
 		// The cloned ship, which holds the graphics and the spray, and the UI badge are stored for
 		// OnHideCell to destroy.
