@@ -132,8 +132,6 @@ public class ProfileSynchronizer : MonoBehaviour {
 	}
     
     private static void ImportQuests(LocalServerProfile profile) {
-		string sQuests = profile.quests;
-		
 		var lPositiveQuests = LocalServerProfile.QuestLineFromString(profile.quests);
 		
 		// Any imported quest line counts the tutorial as done: the start quest, the first tutorial
