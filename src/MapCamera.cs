@@ -410,8 +410,7 @@ public class MapCamera : MonoBehaviour
 	{
 		// Rotation is applied at once; only the position is eased.
 		_transform.eulerAngles = followRotate ? (target.eulerAngles + _deltaRotation) : _deltaRotation;
-		Vector3 pos = _follower.Update(GetDesiredPosition(), Time.deltaTime);
-		_transform.position = pos;
+		_transform.position = _follower.Update(GetDesiredPosition(), Time.deltaTime);
 	}
 
 	void OnEnable()
@@ -437,8 +436,7 @@ public class MapCamera : MonoBehaviour
 		Vector3 direction = (cameraPosition - directionPoint).normalized;
 		float enter;
 		plane.Raycast(new Ray(cameraPosition, direction), out enter);
-		Vector3 point = cameraPosition + direction * enter;
-		return point;
+		return cameraPosition + direction * enter;
 	}
 	
 	
