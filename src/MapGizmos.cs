@@ -1,6 +1,3 @@
-/*
- * Empty MonoBehaviour with no fields or methods.
- */
 using UnityEngine;
 
 public class MapGizmos : MonoBehaviour
