@@ -152,7 +152,7 @@ public class SocialController : MonoBehaviour
 		{
 			Messenger.Invoke(EventType.FacebookLogin, _facebookSocial.playerId);
 		}
-		else if(info == _gameCenterSocial)
+		else if(info == _gameCenterPlatform)
 		{
 		}
 		else if(info == _googlePlatform)
@@ -173,7 +173,7 @@ public class SocialController : MonoBehaviour
 		{
 			Messenger.Invoke(EventType.FacebookLogout);
 		}
-		else if(info == _gameCenterSocial)
+		else if(info == _gameCenterPlatform)
 		{
 		}
 		else if(info == _googlePlatform)
