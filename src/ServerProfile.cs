@@ -53,7 +53,7 @@ public class ServerProfile : ICodingJsonHash, IDecodingJsonHash {
 		get {
 			// Ten percent of money, held between 200 and 500: 3000 gives 300, 1000 gives 200 and
 			// 8000 gives 500.
-			return (int)Mathf.Clamp((float)money * 0.1f, 200f, 500f);
+			return (int)Mathf.Clamp(money * 0.1f, 200f, 500f);
 		}
 	}
 
@@ -108,13 +108,13 @@ public class ServerProfile : ICodingJsonHash, IDecodingJsonHash {
 
 	static public string ShipsToString(IEnumerable<ServerProfileShip> ships) {
 		var sb = new StringBuilder(50);
-		bool flag = false;
+		bool separate = false;
 		foreach (var ship in ships) {
-			if (flag) sb.Append(';');
+			if (separate) sb.Append(';');
 			sb.Append(ship.shipInfo.name);
 			sb.Append('|');
 			sb.Append(ship.skillsLevel);
-			flag = true;
+			separate = true;
 		}
 		return sb.ToString();
 	}
@@ -127,12 +127,12 @@ public class ServerProfile : ICodingJsonHash, IDecodingJsonHash {
 		if ((appVersion == 1) || (appVersion == 0) || (appVersion == 2)){
 			var shipsList = new List<ServerProfileShip>();
 			
-			var sss = s.Split(';');
-			foreach(var ss in sss) {
-				var sInfo = ss.Split('|');
-				var shipInfo = Assets.GetItem<ShipInfo>(sInfo[0]);
+			var records = s.Split(';');
+			foreach(var record in records) {
+				var fields = record.Split('|');
+				var shipInfo = Assets.GetItem<ShipInfo>(fields[0]);
 				if (shipInfo != null) {
-					var skillLevel = Convert.ToInt32(sInfo[1]);
+					var skillLevel = Convert.ToInt32(fields[1]);
 					shipsList.Add(new ServerProfileShip {shipInfo = shipInfo, skillsLevel = skillLevel});
 				}
 			}
