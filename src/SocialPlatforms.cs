@@ -321,7 +321,6 @@ public class SocialPlatforms : MonoBehaviour
 		int platformsCount = 0;
 		foreach(var pair in GetSocialPlatforms())
 		{
-			SocialPlatformInfo platformInfo = pair.Key;
 			ISocial social = pair.Value;
 
 			platformsCount++;
