@@ -74,8 +74,7 @@ public class SharingFacebook : SharingBase
         dict.Add("link", fbGameLink);
         dict.Add("name", headerTextKey.Localize());
         dict.Add("picture", pictureUrl);
-        var description = GetDescription(hash);
-        dict.Add("description", description);
+        dict.Add("description", GetDescription(hash));
         // The "to" field is added only when toArg names a path with a non-empty value.
         var to = GetDataValue(hash, toArg);
         if (!string.IsNullOrEmpty(to))
