@@ -279,8 +279,7 @@ public partial class Storyline : MonoBehaviour
 
         // Same price checks as pay quests, but nothing is deducted here. The quest is passed as
         // the argument of the loaded scene.
-        SceneInfo sceneInfo = quest.scene;
-        Scenes.instance.LoadSceneWithArgs(sceneInfo, quest);
+        Scenes.instance.LoadSceneWithArgs(quest.scene, quest);
     }
 
     private static void ShowMoneyStore()
