@@ -472,8 +472,8 @@ public partial class Storyline : MonoBehaviour
         // treeHeights 3 and 1 start the one with 1.
         if (quests.Any(q => q.autoStart && q.canPlay))
         {
-            QuestInfo activeQuest = quests.Where(q => q.autoStart && q.canPlay).OrderBy(q => q.treeHeight).FirstOrDefault();
-            StartPlayQuest(activeQuest);
+            QuestInfo autoStartQuest = quests.Where(q => q.autoStart && q.canPlay).OrderBy(q => q.treeHeight).FirstOrDefault();
+            StartPlayQuest(autoStartQuest);
         }
     }
 }
