@@ -279,8 +279,7 @@ public partial class Storyline : MonoBehaviour
 
         // Same price checks as pay quests, but nothing is deducted here. The quest is passed as
         // the argument of the loaded scene.
-        SceneInfo sceneInfo = quest.scene;
-        Scenes.instance.LoadSceneWithArgs(sceneInfo, quest);
+        Scenes.instance.LoadSceneWithArgs(quest.scene, quest);
     }
 
     private static void ShowMoneyStore()
@@ -473,8 +472,8 @@ public partial class Storyline : MonoBehaviour
         // treeHeights 3 and 1 start the one with 1.
         if (quests.Any(q => q.autoStart && q.canPlay))
         {
-            QuestInfo activeQuest = quests.Where(q => q.autoStart && q.canPlay).OrderBy(q => q.treeHeight).FirstOrDefault();
-            StartPlayQuest(activeQuest);
+            QuestInfo autoStartQuest = quests.Where(q => q.autoStart && q.canPlay).OrderBy(q => q.treeHeight).FirstOrDefault();
+            StartPlayQuest(autoStartQuest);
         }
     }
 }
