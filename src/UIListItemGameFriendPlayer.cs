@@ -221,14 +221,14 @@ public class UIListItemGameFriendPlayer : UIListItem
     public void G_InviteGame()
     {
         AnalyticsHelper.FireGoogleAnalyticEvent(new GAMultiplayer { action = GAMultiplayer.ActionType.DuelVSFriend, label = "Invite" });
-        this.RestartCoroutine(С_InviteGame);
+        this.RestartCoroutine(C_InviteGame);
     }
 
     /// <summary>
     /// The waiting overlay covers the server call. The entry refreshes before the overlay is
     /// hidden, so the new invite state is already showing.
     /// </summary>
-    IEnumerator С_InviteGame()
+    IEnumerator C_InviteGame()
     {
         var player = (GameFriendPlayer)item;
         UIGame.instance.ShowWaiting();
