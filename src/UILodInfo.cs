@@ -11,9 +11,6 @@ public class UILodInfo : Asset {
     public string resourceCode;
     public int screenHeight;
 
-    public UILodInfo() {
-    }
-
     /// <summary>
     /// A variant counts as supported when the screen is at least its screenHeight tall; an
     /// isDefault variant counts as supported at any height.

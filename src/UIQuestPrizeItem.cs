@@ -10,9 +10,6 @@ public class UIQuestPrizeItem : UIListItem {
     [SerializeField] private GameObject _abilityRoot;
     [SerializeField] private GameObject _otherRoot;
 
-    public UIQuestPrizeItem() {
-    }
-
     protected override void UpdateItem() {
         QuestInfo.PrizeInfo item = (QuestInfo.PrizeInfo) this.item;
 

@@ -7,9 +7,6 @@ public class UIServerEventItem : UIListItem {
     [SerializeField] private UILabel _titleLabel;
     [SerializeField] private UITexture _icon;
 
-    public UIServerEventItem() {
-    }
-
     protected override void UpdateItem() {
         ServerEvent serverEvent = (ServerEvent) this.item;
 

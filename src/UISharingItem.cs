@@ -9,9 +9,6 @@ public class UISharingItem : UIListItem {
 
     [SerializeField] private Transform _itemRoot;
 
-    public UISharingItem() {
-    }
-
     protected override void UpdateItem() {
         SharingInfo info = (SharingInfo) this.item;
 

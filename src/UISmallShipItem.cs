@@ -9,9 +9,6 @@ public class UISmallShipItem : UIListItem {
     [SerializeField] private UISprite _icon;
     [SerializeField] private GameObject _offerRoot;
 
-    public UISmallShipItem() {
-    }
-
     private void OnEnable() {
         // The entry is redrawn whenever offers change, and only while it is enabled, so the badge
         // follows the offer.
