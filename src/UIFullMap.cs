@@ -75,7 +75,7 @@ public class UIFullMap : MonoBehaviour {
 
         // The ship's column and row are turned into fractions of the grid, multiplied by fixed
         // factors and used as the first view centre. UpdateMinimap clamps the result.
-        UpdateMinimap(new Vector2((float) playerShip.mapCol * 1.25f / _map.cols, (float) playerShip.mapRow * 0.75f / _map.rows));
+        UpdateMinimap(new Vector2(playerShip.mapCol * 1.25f / _map.cols, playerShip.mapRow * 0.75f / _map.rows));
 
         MonoBehaviourUtils.StartCoroutine(this, CoInitialize);
     }
@@ -212,7 +212,7 @@ public class UIFullMap : MonoBehaviour {
 
     void UpdateCells() {
         // Markers are scaled by _mapScale, so their size follows the zoom.
-        var newScale = new Vector3(_mapScale.x * 1, _mapScale.y * 1, 1);
+        var newScale = new Vector3(_mapScale.x, _mapScale.y, 1);
 
         foreach (var item in _cellsTransforms) {
             CellInfo cell = item.Key;
@@ -224,14 +224,14 @@ public class UIFullMap : MonoBehaviour {
     }
 
     void UpdateCell(CellInfo cellInfo, Transform cellTransform) {
-        var newScale = new Vector3(_mapScale.x * 1, _mapScale.y * 1, 1);
+        var newScale = new Vector3(_mapScale.x, _mapScale.y, 1);
 
         TransformUtils.ChangeLocalPosition(cellTransform, CellPosition(cellInfo.col, cellInfo.row));
         TransformUtils.ChangeLocalScale(cellTransform, newScale);
     }
 
     void UpdatePlayerPosition() {
-        var newScale = new Vector3(_mapScale.x * 1, _mapScale.y * 1, 1);
+        var newScale = new Vector3(_mapScale.x, _mapScale.y, 1);
         MapPlayerShip playerShip = _map.playerShip;
 
         TransformUtils.ChangeLocalPosition(_playerTransform, CellPosition(playerShip.mapCol, playerShip.mapRow));
@@ -239,7 +239,7 @@ public class UIFullMap : MonoBehaviour {
     }
 
     void UpdateActiveCell() {
-        var newScale = new Vector3(_mapScale.x * 1, _mapScale.y * 1, 1);
+        var newScale = new Vector3(_mapScale.x, _mapScale.y, 1);
         MapInfo mapInfo = _map.mapInfo;
         QuestInfo activeQuest = Storyline.instance.activeQuest;
 
@@ -271,8 +271,6 @@ public class UIFullMap : MonoBehaviour {
         Vector2 position = (Vector2)point;
         position = Vector2.Scale(position, wsize);
         position += (wpos -= (wsize *= 0.5f));
-
-        MapInfo mapInfo = _map.mapInfo;
 
         UpdateActiveCell();
     }

@@ -230,7 +230,6 @@ public sealed class UIGame : MonoBehaviour
 
 	IEnumerator CoCheckSplash()
 	{
-		UI ui = UI.instance;
 		Scenes scenes = Scenes.instance;
 		while (true)
 		{

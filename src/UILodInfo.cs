@@ -27,8 +27,6 @@ public class UILodInfo : Asset {
     }
 
     public static IEnumerable<UILodInfo> GetSupportedLods() {
-        IEnumerable<UILodInfo> result = ClrUnityUtils.Where(Assets.GetItems<UILodInfo>(), (UILodInfo l) => l.supported);
-
-        return result;
+        return ClrUnityUtils.Where(Assets.GetItems<UILodInfo>(), (UILodInfo l) => l.supported);
     }
 }
