@@ -79,8 +79,8 @@ public class TentacleAbility : Ability
         // 0 to 359, since the int overload of Random.Range excludes its upper bound.
         pos = new Vector3(pos.x, 0, pos.z);
         var rot = Quaternion.identity;
-        var target = new Vector3(0f, Random.Range(0, 360), 0f);
-        rot.eulerAngles = target;
+        var angles = new Vector3(0f, Random.Range(0, 360), 0f);
+        rot.eulerAngles = angles;
         _tentacles = Instantiate(_tentaclesPrefab, pos, rot) as TentaclesController;
         Scene.AttachToScene(_tentacles.transform);
         _tentacles.Run();
