@@ -6,11 +6,9 @@
  * guarded variants for the local player and the master client, and carry Hash values as strings.
  * The message-target helpers replace the set of objects that receive Photon's Mono callbacks.
  */
-using Vellatix.Data;
 using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using Vellatix.Localization;
 
 namespace Vellatix.Photon
 {

@@ -1,8 +1,0 @@
-// Namespaces that PhotonUtils imports; they hold no types the scripts use.
-namespace Vellatix.Data
-{
-}
-
-namespace Vellatix.Localization
-{
-}
