@@ -470,11 +470,9 @@ namespace Vellatix.Photon {
 		{
 			Debug.Log("OnJoinedRoom");
 
-			// The local named gameObject holds the GameRoomInfo for the current room and hides the
-			// component's own gameObject property. A null result makes this client leave the room
-			// at once.
-			var gameObject = PhotonUtils.GetRoomInfo(PhotonNetwork.room);
-			if (gameObject == null)
+			// A room without a known GameRoomInfo makes this client leave the room at once.
+			var gameRoomInfo = PhotonUtils.GetRoomInfo(PhotonNetwork.room);
+			if (gameRoomInfo == null)
 			{
 				Debug.LogError("Unknown GameRoomInfo");
 				if (_joinRoomAsync.executed)
@@ -495,7 +493,7 @@ namespace Vellatix.Photon {
 
 			// RoomJoined fills the player list and registers GameRoom.instance before the join
 			// callback and the joinRoom event run, so their handlers can use the instance.
-			var room = gameObject.Load<GameRoom>("prefab").Clone();
+			var room = gameRoomInfo.Load<GameRoom>("prefab").Clone();
 			room.transform.ResetPRS(transform);
 
 			room.RoomJoined();
