@@ -367,19 +367,10 @@ namespace Vellatix.Photon {
 			// GetDefaultRoomProperties also stores roomTypeId under "RID".
 			var room = item.Load<GameRoom>("prefab");
 			var defaultProperties = room.GetDefaultRoomProperties();
-			var roomOptions = new RoomOptions
-			{
-				customRoomProperties = defaultProperties,
-				customRoomPropertiesForLobby = defaultProperties.Keys.Cast<string>().ToArray(),
-				maxPlayers = item.maxPlayers,
-				isVisible  = isVisiable,
-				isOpen     = isOpen,
-			};
 
 			// Every default property key is also listed for the lobby, so room listings carry
 			// these values, including "RID".
-			var r = PhotonNetwork.CreateRoom(roomName, isVisiable, isOpen, item.maxPlayers, defaultProperties, defaultProperties.Keys.Cast<string>().ToArray());
-			if (!r)
+			if (!PhotonNetwork.CreateRoom(roomName, isVisiable, isOpen, item.maxPlayers, defaultProperties, defaultProperties.Keys.Cast<string>().ToArray()))
 				_createRoomAsync.Finish(false);
 
 			return true;
