@@ -94,13 +94,13 @@ namespace Vellatix.Photon {
 			get { return PhotonNetwork.connectedAndReady; }
 		}
 
-		// —Б–Њ–µ–і–Є–љ—П–µ—В—Б—П —Б —Б–µ—А–≤–µ—А–Њ–Љ
+		// соединяется с сервером
 		public bool photonConnecting
 		{
 			get { return PhotonNetwork.connectionState == ConnectionState.Connecting; }
 		}
 
-		// –Њ—В—Б–Њ–µ–і–Є–љ—П–µ—В—Б—П –Њ—В —Б–µ—А–≤–µ—А–∞
+		// отсоединяется от сервера
 		public bool photonDisconnecting {
 			get { return PhotonNetwork.connectionState == ConnectionState.Disconnecting; }
 		}
@@ -111,7 +111,7 @@ namespace Vellatix.Photon {
 			// request objects below are created either way.
 			if (this.CheckGlobalInstance(ref _instance))
 			{
-				// –≤—Б–µ–≥–і–∞ –≤–Ї–ї—О—З–∞–µ–Љ, –њ–Њ—В–Њ–Љ—Г —З—В–Њ —З–∞—Б—В–Њ –Њ–љ –≤—Л–Ї–ї—О—З–∞–µ—В—Б—П
+				// всегда включаем, потому что часто он выключается
 				// IF WE HAVE A FUNCTIONAL VISIBLE GAMEOBJECT, WE DON'T NEED THIS FALLBACK AT ALL. THIS HELPS IN EDITOR WHEN IN BACKGROUND
 				PhotonHandler.FallbackSendAckThread();
 			}
@@ -239,8 +239,8 @@ namespace Vellatix.Photon {
 			return PhotonNetwork.GetRoomList();
 		}
 
-		// –Љ–Њ–ґ–љ–Њ –ї–Є –њ—А–Є—Б–Њ–µ–і–Є–љ–Є—В—М—Б—П –Ї –Ї–Њ–Љ–љ–∞—В–µ
-		// –Є—Б–њ–Њ–ї—М–Ј—Г–µ—В—Б—П —В–∞–Ї–ґ–µ –њ—А–Є –њ–Њ–Є—Б–Ї–µ –Є —Б–Њ–Ј–і–∞–љ–Є–µ –Ї–Њ–Љ–љ–∞—В
+		// можно ли присоединиться к комнате
+		// используется также при поиске и создание комнат
 		public string CheckJoinRoomError()
 		{
 			if (_joinRoomAsync.executed)
