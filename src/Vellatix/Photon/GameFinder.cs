@@ -58,7 +58,7 @@ namespace Vellatix.Photon
 			return true;
 		}
 
-		public bool StopFinding()
+		public bool StopFindingStarted()
 		{
 			return _stopFindRoomAsync.executed;
 		}
