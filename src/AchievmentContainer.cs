@@ -67,11 +67,11 @@ public class AchievmentContainer : MonoBehaviour
 
     private void OnComplete(AAchievment achievment)
     {
-        var tmp = SocialPlatforms.UnlockAchievment(achievment, (bool result) =>
+        var platformsCount = SocialPlatforms.UnlockAchievment(achievment, (bool result) =>
         {
             Debug.Log(string.Format(">>>Achievement {0} reported : {1}", achievment.name, result));
         });
-        Debug.Log(string.Format(">>>Achievement {0} sended to {1} socials", achievment.name, tmp));
+        Debug.Log(string.Format(">>>Achievement {0} sended to {1} socials", achievment.name, platformsCount));
     }
 
     private void OnProgress(AAchievment achievment)
