@@ -5,7 +5,7 @@
 public class ActionInfo : Asset
 {
 	/// <summary>
-	/// Runs the action (the name's spelling is the callers').
+	/// Runs the action.
 	/// </summary>
 	public void Inoke()
 	{
