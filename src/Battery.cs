@@ -56,16 +56,11 @@ public class Battery : MonoBehaviour
 		// Looks up the parent SailShip on first use and caches it.
 		get
 		{
-			SailShip result;
 			if (this._ship == null)
 			{
-				result = (this._ship = ComponentUtils.GetParentComponent<SailShip>(this));
+				this._ship = ComponentUtils.GetParentComponent<SailShip>(this);
 			}
-			else
-			{
-				result = this._ship;
-			}
-			return result;
+			return this._ship;
 		}
 	}
 
@@ -92,7 +87,7 @@ public class Battery : MonoBehaviour
 		get
 		{
 			// Counts only non-null barrels, while cannons returns the raw array, nulls included.
-			return (this._barrels != null) ? ClrUnityUtils.Count<Transform>(ClrUnityUtils.SelectNotNull<Transform>(this._barrels)) : 0;
+			return (this._barrels != null) ? this._barrels.SelectNotNull().Count() : 0;
 		}
 	}
 
@@ -115,7 +110,7 @@ public class Battery : MonoBehaviour
 		get {
 			// Gives the velocity of the parent body at the battery's own position, so rotation of
 			// the hull counts, or zero when there is no Rigidbody.
-			return (!(this._rigidbody != null)) ? Vector3.zero : this._rigidbody.GetPointVelocity(this._transform.position);
+			return (this._rigidbody != null) ? this._rigidbody.GetPointVelocity(this._transform.position) : Vector3.zero;
 		}
 	}
 
@@ -136,7 +131,7 @@ public class Battery : MonoBehaviour
 	{
 		this._transform = base.transform;
 		// Replaces any barrels set in the inspector with the direct children of this transform.
-		this._barrels = ClrUnityUtils.ToArray<Transform>(TransformUtils.GetChildren(this._transform));
+		this._barrels = TransformUtils.GetChildren(this._transform).ToArray();
 		this._rigidbody = ComponentUtils.GetParentComponent<Rigidbody>(this);
 	}
 
@@ -175,26 +170,14 @@ public class Battery : MonoBehaviour
 	/// </summary>
 	public bool GetAimingPoint(Vector3 targetPos, Vector3 targetVel, out Vector3 point)
 	{
-		bool result;
 		if (!PhysicsUtils.GetCollision(targetPos, targetVel, this._transform.position, this._startSpeed, out point))
 		{
-			result = false;
+			return false;
 		}
-		else
-		{
-			Vector3 localPoint = this._transform.InverseTransformPoint(point);
-			localPoint.y = 0f;
-			float angle = Vector3.Angle(Vector3.forward, localPoint);
-			if (angle < 95f)
-			{
-				result = true;
-			}
-			else
-			{
-				result = false;
-			}
-		}
-		return result;
+		Vector3 localPoint = this._transform.InverseTransformPoint(point);
+		localPoint.y = 0f;
+		float angle = Vector3.Angle(Vector3.forward, localPoint);
+		return angle < 95f;
 	}
 
 	public bool GetFirePoint(Vector3 targetPos, Vector3 targetVel, out Vector3 point)
@@ -280,21 +263,16 @@ public class Battery : MonoBehaviour
 	/// </summary>
 	public bool EmulateFire()
 	{
-		bool result;
 		if (!this.readyToFire)
 		{
-			result = false;
+			return false;
 		}
-		else
+		this._fireTime = Time.time;
+		if (this.ship != null && this.ship.isPlayerShip)
 		{
-			this._fireTime = Time.time;
-			if (this.ship != null && this.ship.isPlayerShip)
-			{
-				Messenger.Invoke(EventType.Fire);
-			}
-			result = true;
+			Messenger.Invoke(EventType.Fire);
 		}
-		return result;
+		return true;
 	}
 
 	private IEnumerator coFireAt(Vector3 targetPos)
@@ -312,11 +290,8 @@ public class Battery : MonoBehaviour
 		// 8 balls over about 0.08 s.
 		for (int i = 0; i < 2; i++)
 		{
-			Transform[] barrels = this._barrels;
-			int j = 0;
-			while (j < barrels.Length)
+			foreach (Transform barrel in this._barrels)
 			{
-				Transform barrel = barrels[j];
 				SailWorld.instance.CannonFire(barrel, this.velocity);
 				// Takes a free pooled ball and clones the source only when the pool yields none.
 				CannonBall ball = GameObjectPool.GetOrAddFree(this.ballSource.gameObject).GetComponent<CannonBall>();
@@ -330,7 +305,6 @@ public class Battery : MonoBehaviour
 				ball.power = this._powerK * Rand.Range(0.75f, 1.25f);
 				ball.Reset(barrel.position + ballV.normalized * Rand.Range(1f, 1.5f), Time.time, ballV + Vector3.Scale(Rand.insideUnitSphere, randomScale));
 				yield return new WaitForSeconds(0.01f);
-				j++;
 			}
 		}
 		SfxQueue.PlayClipAtPoint(this._fireClip, this._transform.position);
@@ -346,10 +320,8 @@ public class Battery : MonoBehaviour
 	private void OnDrawGizmosSelected()
 	{
 		Gizmos.color = Color.yellow;
-		Transform[] barrels = this._barrels;
-		for (int i = 0; i < barrels.Length; i++)
+		foreach (Transform barrel in this._barrels)
 		{
-			Transform barrel = barrels[i];
 			Gizmos.DrawSphere(barrel.position, 0.1f);
 			Gizmos.DrawRay(barrel.position, barrel.forward * 2f);
 		}
