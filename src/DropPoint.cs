@@ -27,7 +27,7 @@ public class DropPoint : MonoBehaviour
 		projectile.rigidbody.angularVelocity = Random.onUnitSphere * 10f;
 		projectile.sender = sender;
 		projectile.power = power;
-		projectile.Reset(pos, (double)Time.time, v);
+		projectile.Reset(pos, Time.time, v);
 		return projectile;
 	}
 
