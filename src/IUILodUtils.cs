@@ -2,7 +2,6 @@
  * Loads a resolution-specific variant of an asset by adding the chosen variant's resourceCode to
  * the key.
  */
-using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -12,16 +11,13 @@ public static class IUILodUtils {
     /// supported, and then loads "bg$hd" for key "bg" and resourceCode "hd".
     /// </summary>
     public static T LoadLod<T>(this IUILod asset, string key) where T : Object {
-        UILodInfo maxLod = ClrUnityUtils.MaxElementOrDefault(ClrUnityUtils.Where(asset.lods,
-                                      new Func<UILodInfo, bool>(l => l.supported)),
-                                      (UILodInfo l) => l.screenHeight);
+        UILodInfo maxLod = asset.lods.Where(l => l.supported).MaxElementOrDefault(l => l.screenHeight);
 
         if (maxLod == null) {
-            maxLod = ClrUnityUtils.MinElement(asset.lods,
-                                              (UILodInfo l) => l.screenHeight);
+            maxLod = asset.lods.MinElement(l => l.screenHeight);
         }
 
-        Asset lodAsset = (Asset) (object) asset;
+        Asset lodAsset = (Asset) asset;
 
         return lodAsset.Load<T>(key + "$" + maxLod.resourceCode);
     }
