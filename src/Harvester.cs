@@ -75,7 +75,6 @@ public class Harvester : MonoBehaviour
 		{
 			body.collider.enabled = true;
 		}
-		yield break;
 	}
 
 	private IEnumerator harvest(Health health)
@@ -131,7 +130,7 @@ public class Harvester : MonoBehaviour
 			yield break;
 		}
 		yield return base.StartCoroutine(this.pull(crate.rigidbody));
-		if (!(cargo == null) && !(crate == null))
+		if (cargo != null && crate != null)
 		{
 			GoodInfo good = AssetResourceUtils.GetAsset<GoodInfo>(crate);
 			// Add returns how much was actually stored. The rest stays in the crate, which is kept
@@ -148,7 +147,6 @@ public class Harvester : MonoBehaviour
 				Destroy(crate.gameObject);
 			}
 		}
-		yield break;
 	}
 
 	private void PlaySfx()
