@@ -137,19 +137,19 @@ public class LocalServerProfile: ServerProfile {
 	}
 
 	/// <summary>
-	/// Writes each ability as 'name|isUnlock' with ';' between records, where flag skips the
-	/// separator before the first one; bools append as True or False, which bool.Parse reads back.
-	/// Example: A unlocked and B locked give 'A|True;B|False'.
+	/// Writes each ability as 'name|isUnlock' with ';' between records, where needSeparator skips
+	/// the separator before the first one; bools append as True or False, which bool.Parse reads
+	/// back. Example: A unlocked and B locked give 'A|True;B|False'.
 	/// </summary>
 	public static string AbilitiesToString(ServerProfileAbility[] abilities){
-		bool flag = false;
+		bool needSeparator = false;
 		var sb = new StringBuilder();;
 		foreach(var sa in abilities){
-			if (flag) sb.Append(";");
+			if (needSeparator) sb.Append(";");
 			sb.Append(sa.ability.name); 
 			sb.Append("|"); 
 			sb.Append(sa.isUnlock);
-			flag = true;
+			needSeparator = true;
 		}
 		return sb.ToString();
 	}
@@ -177,14 +177,14 @@ public class LocalServerProfile: ServerProfile {
 	/// 'S|3'.
 	/// </summary>
 	public static string SkillsToString(ServerProfileSkill[] skills){
-		bool flag = false;
+		bool needSeparator = false;
 		var sb = new StringBuilder();;
 		foreach(var ss in skills){
-			if (flag) sb.Append(";");
+			if (needSeparator) sb.Append(";");
 			sb.Append(ss.skill.name); 
 			sb.Append("|"); 
 			sb.Append(ss.level);
-			flag = true;
+			needSeparator = true;
 		}
 		return sb.ToString();
 	}
@@ -204,20 +204,20 @@ public class LocalServerProfile: ServerProfile {
 	}
 	
 	/// <summary>
-	/// Records with count zero or less are skipped, and flag turns true only after a record is
-	/// written, so no stray ';' appears. Example: counts 5, 0 and 3 give 'X|5;Z|3'.
+	/// Records with count zero or less are skipped, and needSeparator turns true only after a record
+	/// is written, so no stray ';' appears. Example: counts 5, 0 and 3 give 'X|5;Z|3'.
 	/// </summary>
 	public static string ShipCargoToString(ServerProfileCargo[] cargos){
 		var sb = new StringBuilder(50);
-		bool flag = false;
+		bool needSeparator = false;
 		foreach (var cargo in cargos){
 			if (cargo.count <= 0) continue;
 			
-			if (flag) sb.Append(";");
+			if (needSeparator) sb.Append(";");
 			sb.Append(cargo.goodInfo.name); 
 			sb.Append("|"); 
 			sb.Append(cargo.count.ToString());
-			flag = true;
+			needSeparator = true;
 		}
 		return sb.ToString();
 	}
@@ -254,13 +254,13 @@ public class LocalServerProfile: ServerProfile {
 			
 			var questGroups = from QuestGroupInfo g in Assets.GetItems<QuestGroupInfo>() where g.sync == true select g;
 			
-			bool firsis = false;
+			bool needSeparator = false;
 			foreach(var g in questGroups) {
 				var q = GetLastCompletedFromGroup(g);
 				if (q != null) {
-					if (firsis) str.Append(";");
+					if (needSeparator) str.Append(";");
 					str.Append(string.Format("{0}:{1}", g.name, q.name));
-					firsis = true;
+					needSeparator = true;
 				}
 			}
 			
