@@ -143,7 +143,7 @@ public class LocalServerProfile: ServerProfile {
 	/// </summary>
 	public static string AbilitiesToString(ServerProfileAbility[] abilities){
 		bool needSeparator = false;
-		var sb = new StringBuilder();;
+		var sb = new StringBuilder();
 		foreach(var sa in abilities){
 			if (needSeparator) sb.Append(";");
 			sb.Append(sa.ability.name); 
@@ -178,7 +178,7 @@ public class LocalServerProfile: ServerProfile {
 	/// </summary>
 	public static string SkillsToString(ServerProfileSkill[] skills){
 		bool needSeparator = false;
-		var sb = new StringBuilder();;
+		var sb = new StringBuilder();
 		foreach(var ss in skills){
 			if (needSeparator) sb.Append(";");
 			sb.Append(ss.skill.name); 
@@ -252,7 +252,7 @@ public class LocalServerProfile: ServerProfile {
 		get {
 			StringBuilder str = new StringBuilder();
 			
-			var questGroups = from QuestGroupInfo g in Assets.GetItems<QuestGroupInfo>() where g.sync == true select g;
+			var questGroups = from g in Assets.GetItems<QuestGroupInfo>() where g.sync == true select g;
 			
 			bool needSeparator = false;
 			foreach(var g in questGroups) {
