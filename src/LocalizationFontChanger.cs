@@ -19,9 +19,6 @@ public class LocalizationFontChanger : MonoBehaviour {
     [SerializeField] private LanguageInfo _koreanLanguageInfo;
     [SerializeField] private UIFont _koreanFont;
 
-    public LocalizationFontChanger() {
-    }
-
     private void Start() {
         this.OnLanguageChanged();
     }
