@@ -58,12 +58,12 @@ public class ExplorerAchievment : Achievment
     public override void CheckValues()
     {
         base.CheckValues();
-        var ports = Assets.GetItems<PortCellInfo>();
-        if (ports != null && ports.Count() > 0)
+        var portInfos = Assets.GetItems<PortCellInfo>();
+        if (portInfos != null && portInfos.Count() > 0)
         {
             // When no port assets exist, maxValue keeps its earlier value rather than becoming
             // zero.
-            parent.maxValue = ports.Count();
+            parent.maxValue = portInfos.Count();
         }
     }
 }
