@@ -108,13 +108,13 @@ public class ServerProfile : ICodingJsonHash, IDecodingJsonHash {
 
 	static public string ShipsToString(IEnumerable<ServerProfileShip> ships) {
 		var sb = new StringBuilder(50);
-		bool separate = false;
+		bool needSeparator = false;
 		foreach (var ship in ships) {
-			if (separate) sb.Append(';');
+			if (needSeparator) sb.Append(';');
 			sb.Append(ship.shipInfo.name);
 			sb.Append('|');
 			sb.Append(ship.skillsLevel);
-			separate = true;
+			needSeparator = true;
 		}
 		return sb.ToString();
 	}
