@@ -26,10 +26,6 @@ public class SharingFacebook : SharingBase
     private SocialPlatformInfo _platformInfo;
     private FacebookSocial _social;
 
-    public SharingFacebook()
-    {
-    }
-
     private void Awake()
     {
         _platformInfo = SocialController.GetFacebookPlatform();

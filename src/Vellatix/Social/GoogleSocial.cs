@@ -56,10 +56,6 @@ namespace Vellatix.Social
         /// </summary>
         public static event Action<GPGQuest> questCompleted;
 
-        public GoogleSocial()
-        {
-        }
-
         public override bool isLoggedIn
         {
             // Asks the service directly instead of using the base _loggedIn flag, so the answer
